@@ -1,0 +1,7 @@
+namespace NewsletterStudio.Bll.Providers
+{
+    public interface ICountable
+    {
+        int GetCount(string listItemValue);
+    }
+}

@@ -1,0 +1,13 @@
+using NewsletterStudio.Core.ViewModels;
+using System.Collections.Generic;
+
+namespace NewsletterStudio.Core.Interfaces.Data
+{
+    public interface IAnalyticsDetailsRepository
+    {
+        IEnumerable<string> GetUrlsByNewsletterId(int newsletterId);
+
+        AnalyticsDetailsViewModel GetViewBy(int newsletterId, string paramName, string paramValue, IPager pager);
+        int CountUniqueBy(int id, int open, System.DateTime startCompare, System.DateTime endCompare);
+    }
+}

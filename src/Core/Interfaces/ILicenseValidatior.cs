@@ -1,0 +1,7 @@
+namespace NewsletterStudio.Core.Interfaces
+{
+    public interface ILicenseValidatior
+    {
+        bool IsTrial();
+    }
+}

@@ -1,0 +1,11 @@
+namespace NewsletterStudio.Model
+{
+    /// <summary>
+    /// Only two server kinds; there is no SqlCe member, unlike DatabaseType.
+    /// </summary>
+    public enum ServerType
+    {
+        MySql,
+        SqlServer,
+    }
+}
