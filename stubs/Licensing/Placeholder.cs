@@ -1,0 +1,1 @@
+namespace PackageGarden.Licensing { public class Placeholder {} }

@@ -1,0 +1,1 @@
+namespace umbraco { public class Placeholder {} }
