@@ -52,7 +52,7 @@ namespace NewsletterStudio
         /// <summary>
         /// Validates an email address
         /// </summary>
-        public static bool IsValidEmail(string email)
+        public static bool IsValidEmail(this string email)
         {
             try
             {

@@ -1,4 +1,3 @@
-using NewsletterStudio.Bll.Interfaces;
 using System;
 using umbraco;
 

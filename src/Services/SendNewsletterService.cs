@@ -219,6 +219,7 @@ namespace NewsletterStudio.Services
                         try
                         {
                             var message = _renderEngine.RenderNewMessage(emailTrackingItem);
+                            message.From = new MailAddress(curNewsletter.EmailFrom, curNewsletter.SenderName);
 
                             if (SendingUnique != null)
                             {

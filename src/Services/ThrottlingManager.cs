@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using NewsletterStudio.Bll;
 using NewsletterStudio.Bll.Configuration;
-using NewsletterStudio.Bll.Logging;
 
 namespace NewsletterStudio.Services
 {

@@ -25,7 +25,7 @@ namespace NewsletterStudio.Web
             }
         }
 
-        public UrlListParser(string urls, char[] splitChars)
+        public UrlListParser(string urls, params char[] splitChars)
         {
             Load(urls, splitChars);
         }

@@ -34,7 +34,7 @@ namespace NewsletterStudio.Bll.Providers
             // FormatException.
             int mailingListId = Convert.ToInt32(listItemValue);
 
-            List<Subscriber> subscribers = this._subscriberRepository.GetAllValidSubscribers(mailingListId);
+            IList<Subscriber> subscribers = this._subscriberRepository.GetAllValidSubscribers(mailingListId);
 
             var receivers = new List<Receiver>();
 

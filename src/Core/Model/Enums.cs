@@ -12,6 +12,8 @@ namespace NewsletterStudio.Core.Model
         public const int Active = 1;
         public const int Bounced = 2;
         public const int Unsubscribed = 3;
+        public const int UnConfirmed = Added;
+        public const int FromImport = Added;
 
         public static Dictionary<string, int> AsList()
         {
@@ -49,6 +51,14 @@ namespace NewsletterStudio.Core.Model
         public const int Error = 3;
         public const int Completed = 4;
         public const int Paused = 5;
+        public const int Queued = Created;
+        public const int WaitingToSend = Created;
+        public const int Sending = InProgress;
+        public const int ErrorWhileSending = Error;
+        public const int SendingError = Error;
+        public const int Sent = Completed;
+        public const int Complete = Completed;
+        public const int Pausing = Paused;
 
         public static string GetStringFor(int status)
         {
@@ -71,5 +81,38 @@ namespace NewsletterStudio.Core.Model
                     return "";
             }
         }
+    }
+
+    /// <summary>
+    /// The newsletter statuses under the names the send-out uses; Ready is a stopped, unfinished send-out.
+    /// </summary>
+    public enum NewsletterStatuses
+    {
+        Initializing = NewsletterStatus.Initializing,
+        Sending = NewsletterStatus.InProgress,
+        Error = NewsletterStatus.Error,
+        Sent = NewsletterStatus.Completed,
+        Ready = NewsletterStatus.Paused
+    }
+
+    public enum EmailTrackingItemStatus
+    {
+        NotSent = (int)EmailTrackingStatus.Ready,
+        Succeeded = (int)EmailTrackingStatus.Sent
+    }
+
+    public enum TrackingItemStatus
+    {
+        Error = (int)EmailTrackingStatus.Error
+    }
+
+    /// <summary>
+    /// Send results of an e-mail tracking item, and the tracking type counted as a visit.
+    /// </summary>
+    public enum EmailTrackingItemTypes
+    {
+        Error = (int)EmailTrackingStatus.Error,
+        SentSuccessfully = (int)EmailTrackingStatus.Sent,
+        WentToWebsite = (int)TrackingType.Open
     }
 }

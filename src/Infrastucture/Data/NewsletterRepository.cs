@@ -24,7 +24,7 @@ namespace NewsletterStudio.Infrastucture.Data
             return _db.First<Newsletter>("SELECT * FROM ns_Newsletters WHERE Id = @0", id);
         }
 
-        public virtual IList<Newsletter> GetByStatus(int[] statusIds)
+        public virtual IList<Newsletter> GetByStatus(params int[] statusIds)
         {
             // PetaPoco expands the array into the IN list.
             return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE Status IN (@0) ORDER BY CreatedDate DESC", statusIds);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using NewsletterStudio.Bll.Extensions;
 using NewsletterStudio.Core;
 using NewsletterStudio.Core.Extensions;
 using NewsletterStudio.Core.Interfaces;

@@ -11,7 +11,6 @@ using NewsletterStudio.Core.Interfaces.Services;
 using NewsletterStudio.Core.Model;
 using NewsletterStudio.Core.ViewModels;
 using NewsletterStudio.Core.ViewModels.Extensions;
-using NewsletterStudio.Core.ViewModels.Unit;
 using NewsletterStudio.Infrastucture.Data;
 using NewsletterStudio.Umbraco.WebAPI.Dto;
 using NewsletterStudio.Web;

@@ -4,7 +4,6 @@ using System.Linq;
 using NewsletterStudio.Core.Interfaces.Data;
 using NewsletterStudio.Core.Model;
 using NewsletterStudio.Core.ViewModels;
-using NewsletterStudio.Core.ViewModels.Unit;
 using NewsletterStudio.Bll;
 
 namespace NewsletterStudio.Infrastucture.Services

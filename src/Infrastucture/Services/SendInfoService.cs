@@ -2,14 +2,11 @@
 using NewsletterStudio.Bll.Providers;
 using NewsletterStudio.Core;
 using NewsletterStudio.Core.ViewModels;
-using NewsletterStudio.Core.ViewModels.Unit;
 using NewsletterStudio.Core.Interfaces.Data;
 using NewsletterStudio.Core.Model;
 using NewsletterStudio.Core.ViewModels.Extensions;
-using NewsletterStudio.Core.ViewModels.Unit.ListContextItems;
 using System.Linq;
 using NewsletterStudio.Infrastucture.Tracking;
-using NewsletterStudio.Core.ViewModels.TrackingRequests;
 #endregion
 
 namespace NewsletterStudio.Infrastucture.Services

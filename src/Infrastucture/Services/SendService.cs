@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using NewsletterStudio.Bll;
-using NewsletterStudio.Bll.Extensions;
 using NewsletterStudio.Core.Interfaces;
 using NewsletterStudio.Core.Interfaces.Data;
 using NewsletterStudio.Core.Model;
@@ -11,7 +10,6 @@ using NewsletterStudio.Services.Mail;
 using NewsletterStudio.Services.RenderTasks;
 using umbraco.BusinessLogic;
 using NewsletterStudio.Infrastucture.Data;
-using NewsletterStudio.Core.Interfaces.Bll;
 using Umbraco.Core;
 using Umbraco.Core.Services;
 using Umbraco.Core.Models;

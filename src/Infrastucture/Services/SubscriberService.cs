@@ -7,11 +7,9 @@ using NewsletterStudio.Core.Model;
 using NewsletterStudio.Bll.Providers;
 using NewsletterStudio.Bll.Providers.Model;
 using NewsletterStudio.Core.Extensions;
-using NewsletterStudio.Core.I18n;
 using NewsletterStudio.Extentions;
 using NewsletterStudio.Infrastucture.Services.DTO;
 using NewsletterStudio.Core.ViewModels;
-using NewsletterStudio.Core.Exceptions;
 
 namespace NewsletterStudio.Infrastucture.Services
 {

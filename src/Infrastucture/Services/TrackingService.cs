@@ -4,7 +4,6 @@ using System.Linq;
 using NewsletterStudio.Bll;
 using NewsletterStudio.Core.Interfaces.Data;
 using NewsletterStudio.Core.Model;
-using NewsletterStudio.Core.Services;
 using NewsletterStudio.Bll.Providers;
 using NewsletterStudio.Core.ViewModels;
 using NewsletterStudio.Infrastucture.Data;

@@ -4,7 +4,6 @@ using System.Web;
 using umbraco;
 using umbraco.cms.businesslogic.template;
 using NewsletterStudio.Core.Extensions;
-using NewsletterStudio.Core.Helpers;
 using NewsletterStudio.Core.Interfaces;
 using Umbraco.Core.Configuration;
 using Umbraco.Core.Models;

@@ -6,7 +6,6 @@ using System.Web.Mvc;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Bll;
 using NewsletterStudio.Services;
-using NewsletterStudio.Core.Helpers;
 using Umbraco.Web.Mvc;
 
 namespace NewsletterStudio.App_Plugins.NewsletterStudio.Controllers

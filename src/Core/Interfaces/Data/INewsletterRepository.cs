@@ -8,7 +8,7 @@ namespace NewsletterStudio.Core.Interfaces.Data
         /// <summary>
         /// Takes several status ids, so more than one status can be matched in a single call.
         /// </summary>
-        IList<Newsletter> GetByStatus(int[] statusIds);
+        IList<Newsletter> GetByStatus(params int[] statusIds);
 
         int CountDraft();
 

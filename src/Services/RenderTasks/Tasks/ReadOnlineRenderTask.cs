@@ -10,7 +10,7 @@ namespace NewsletterStudio.Services.RenderTasks.Tasks
         public override void ProcessPreRender(RenderResult renderResult, RenderTaskParameters parameters)
         {
             var linkBase = ProtocolAndHost + 
-                string.Format("app_plugins/newsletterstudio/pages/rendernewsletter.aspx?nid={0}&e=[trackemail]",
+                string.Format("app_plugins/newsletterstudio/pages/newsletterrender.aspx?nid={0}&e=[trackemail]",
                 UrlEncoder.Encode(Common.Compress(parameters.Newsletter.Id.ToString())));
 
             // Longer forms come first. An editor may prefix the token with "/umbraco/" or "/", and

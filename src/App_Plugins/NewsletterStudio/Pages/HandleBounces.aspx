@@ -1,0 +1,11 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="NewsletterStudio.App_Plugins.NewsletterStudio.Pages.HandleBounces" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <title></title>
+</head>
+<body>
+    <form id="form1" runat="server">
+    </form>
+</body>
+</html>

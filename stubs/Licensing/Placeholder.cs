@@ -1,1 +1,0 @@
-namespace PackageGarden.Licensing { public class Placeholder {} }
