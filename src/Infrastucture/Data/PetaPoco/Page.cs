@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace NewsletterStudio.Infrastucture.Data.PetaPoco
+{
+    /// <summary>
+    /// One page of rows; pages are 1-based and TotalItems counts all pages.
+    /// </summary>
+    public class Page<T>
+    {
+        public long CurrentPage { get; set; }
+        public long ItemsPerPage { get; set; }
+        public long TotalItems { get; set; }
+        public long TotalPages { get; set; }
+        public List<T> Items { get; set; }
+    }
+}
