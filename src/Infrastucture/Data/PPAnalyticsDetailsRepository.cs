@@ -5,6 +5,7 @@ using System.Linq;
 using NewsletterStudio.Core.Interfaces.Data;
 using NewsletterStudio.Core.Interfaces;
 using NewsletterStudio.Core.ViewModels;
+using NewsletterStudio.Infrastucture.Data.Detection;
 using NewsletterStudio.Infrastucture.Data.PetaPoco;
 
 namespace NewsletterStudio.Infrastucture.Data
@@ -60,6 +61,28 @@ namespace NewsletterStudio.Infrastucture.Data
                     WHERE RowNumber > @StartRow AND RowNumber <= @EndRow
                     ORDER BY Name
                     ";
+            // MySQL has no TOP, FOR XML PATH or [] quoting: the same query in its form, LIMIT 1
+            // for the earliest row and GROUP_CONCAT for "a|b".
+            if (DatabaseFactory.GetConnectionType().Type == DatabaseType.MySql)
+            {
+                sql = @"WITH MyPage AS (
+                    SELECT eti.Email,
+                           eti.Name,
+                           eti.`Status`,
+                           eti.Error,
+                           (select COUNT(Id) from ns_TrackingItems where NewsletterId = eti.Newsletter_Id and TrackingType=1 and Email=eti.Email) as Clicks,
+                           (select TrackingType from ns_TrackingItems where NewsletterId = eti.Newsletter_Id and Email=eti.Email ORDER BY id LIMIT 1) as TrackStatus,
+                           (SELECT GROUP_CONCAT(Url ORDER BY Url SEPARATOR '|') FROM ns_TrackingItems M WHERE M.Email = eti.Email AND M.NewsletterId = eti.Newsletter_Id) AS UrlEncoder,
+                     ROW_NUMBER() OVER (ORDER BY eti.Name) AS RowNumber
+                    FROM (  SELECT eti.Id, eti.Name, eti.`Status`, eti.Email,eti.Error, eti.Newsletter_Id, row_number() over (partition by eti.Email order by name) as rownumber 
+                            FROM ns_EmailTrackingItems eti LEFT OUTER JOIN ns_TrackingItems ti on ti.Email = eti.Email and ti.NewsletterId = eti.Newsletter_Id where eti.Newsletter_Id=@NewsletterId {0}) as eti 
+                    WHERE rownumber = 1
+                    )
+                    SELECT Email, Name, `Status`, Error, Clicks, TrackStatus, UrlEncoder
+                    FROM MyPage
+                    WHERE RowNumber > @StartRow AND RowNumber <= @EndRow
+                    ORDER BY Name";
+            }
             // Count query
             string countQuery = "select count(Distinct(eti.Email)) FROM ns_EmailTrackingItems eti LEFT OUTER JOIN ns_TrackingItems ti on ti.Email = eti.Email and ti.NewsletterId = eti.Newsletter_Id where eti.Newsletter_Id=@NewsletterId {0}";
             // Stays empty for an unknown paramName or status value, so both queries then filter by
