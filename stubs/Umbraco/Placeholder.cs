@@ -1,1 +1,0 @@
-namespace umbraco { public class Placeholder {} }
