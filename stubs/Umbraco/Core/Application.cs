@@ -47,8 +47,13 @@ namespace Umbraco.Core
     /// <summary>The application class Global.asax inherits: plug-in start-up and routes.</summary>
     public abstract class UmbracoApplicationBase : HttpApplication
     {
+        private static bool _started;
+
         protected void Application_Start(object sender, EventArgs e)
         {
+            // Mono's application factory finds this inherited handler once per class level.
+            if (_started) return;
+            _started = true;
             var routes = RouteTable.Routes;
             var plugins = TypeFinder.FindClassesOfType<System.Web.Http.Controllers.IHttpController>()
                 .Select(t => t.GetCustomAttributes(typeof(PluginControllerAttribute), true).Cast<PluginControllerAttribute>().FirstOrDefault())

@@ -1,7 +1,6 @@
 // This file stands in for the host CMS (see README): base controllers and filters of the back office.
 using System;
 using System.Globalization;
-using System.Linq;
 using System.Net.Http.Formatting;
 using System.Threading;
 using System.Web.Http;
