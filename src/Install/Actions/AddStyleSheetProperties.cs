@@ -34,7 +34,7 @@ namespace NewsletterStudio.Install.Actions
                     // is created from the file's name, path and content, and then looked up again.
                     if (umbracoStyleSheet == null)
                     {
-                        var fileService = Umbraco.Web.UmbracoContext.Current.Application.Services.FileService;
+                        var fileService = global::Umbraco.Web.UmbracoContext.Current.Application.Services.FileService;
                         var stylesheets = fileService.GetStylesheets(new string[] { });
                         foreach (var stylesheet in stylesheets)
                         {

@@ -25,7 +25,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
                 {
                     int nodeId = Convert.ToInt32(Request.QueryString["nodeId"]);
 
-                    var newsletterDoc = Umbraco.Core.ApplicationContext.Current.Services.ContentService.GetById(nodeId);
+                    var newsletterDoc = global::Umbraco.Core.ApplicationContext.Current.Services.ContentService.GetById(nodeId);
                     var newsletterToView = new Newsletter() { Name = newsletterDoc.Name, MessageBody = GlobalFactory.Current.UmbracoUtilities.GetRenderedContentFor(newsletterDoc) };
 
                     var engine = new RenderEngine(newsletterToView);
@@ -100,7 +100,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
         {
             try
             {
-                return User.GetCurrent() != null;
+                return umbraco.BusinessLogic.User.GetCurrent() != null;
             }
             catch (Exception e)
             {
