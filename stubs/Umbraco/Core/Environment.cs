@@ -4,7 +4,6 @@ using System.Configuration;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
-using System.Web.Hosting;
 using System.Xml;
 using System.Xml.Linq;
 using MySql.Data.MySqlClient;
@@ -22,10 +21,12 @@ namespace Umbraco.Core.IO
 {
     public static class IOHelper
     {
-        /// <summary>Maps "~/x", "/x" or "x" under the site root (the app's base folder when no web host runs).</summary>
+        /// <summary>Maps "~/x", "/x" or "x" under the site root (the app's base folder, which is the site root under a web host).</summary>
         public static string MapPath(string path)
         {
-            var root = HostingEnvironment.IsHosted ? HostingEnvironment.ApplicationPhysicalPath : AppDomain.CurrentDomain.BaseDirectory;
+            // Touching HostingEnvironment outside a web host swaps in the web configuration system
+            // (then the connection strings of App.config are gone), so only the base folder is read.
+            var root = AppDomain.CurrentDomain.BaseDirectory;
             root = root.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
             var relative = path.TrimStart('~').TrimStart('/', '\\').Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar);
             return root + relative;
@@ -95,7 +96,7 @@ namespace umbraco
 
     public static class ui
     {
-        /// <summary>The host's text for area/key in the current user's language, or "[key]".</summary>
+        /// <summary>The host's text for area/key in the current user's language, or null when it has none.</summary>
         public static string Text(string area, string key)
         {
             var user = BusinessLogic.User.GetCurrent();
@@ -105,7 +106,7 @@ namespace umbraco
                 ? XDocument.Load(file).Root.Elements("area").Where(a => (string)a.Attribute("alias") == area)
                     .Elements("key").Where(k => (string)k.Attribute("alias") == key).Select(k => k.Value).FirstOrDefault()
                 : null;
-            return text ?? "[" + key + "]";
+            return text;
         }
     }
 
