@@ -97,6 +97,7 @@ namespace NewsletterStudio.Umbraco.WebAPI {
                     Name = subscriber.Name,
                     Email = subscriber.Email,
                     SubscribeDate = DateTime.Now,
+                    Status = SubscriberStatus.FromImport,
                     SubscriptionId = mailingListId
                 };
                 _subscriberRepository.Save(subscriber2);
