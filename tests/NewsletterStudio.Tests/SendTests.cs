@@ -75,7 +75,9 @@ namespace NewsletterStudio.Tests
             Assert.Equal(HttpStatusCode.BadRequest, _site.Send(Api + "Send/SaveNewsletter", Save(id, "schedule", null, list)).StatusCode);
             _site.Api("Send/SaveNewsletter", Save(id, "send", null, list, Members));
             Assert.Contains(Members, _site.Api("Send/GetSendViewModelForNewsletter", new { id, section = "NewsletterStudio" })["subscriptions"].SelectMany(s => s["subscriptions"]).Select(s => (string)s["alias"]));
-            Assert.Equal(HttpStatusCode.BadRequest, _site.Send(Api + "Send/SendTestEmail", new { sendTestEmailTo = "not-an-address", newsletter = new { id } }).StatusCode);
+            var empty = (int)_site.Api("Newsletter/Save", new { name = "Empty " + DataFixture.Unique() })["id"];
+            foreach (var test in new[] { new { sendTestEmailTo = "not-an-address", newsletter = new { id } }, new { sendTestEmailTo = "test." + emails[0], newsletter = new { id = empty } } })
+                Assert.Equal(HttpStatusCode.BadRequest, _site.Send(Api + "Send/SendTestEmail", test).StatusCode);
             Assert.True((bool)_site.Api("Send/SendTestEmail", new { sendTestEmailTo = "test." + emails[0], newsletter = new { id } })["success"]);
 
             Assert.True((bool)_site.Api("Send/StartSendNewsletter?id=" + id)["success"]);
@@ -123,8 +125,10 @@ namespace NewsletterStudio.Tests
     public class SendRuleTests : IDisposable
     {
         private readonly List<MailMessage> _sent = new List<MailMessage>();
+        private readonly NewsletterStudioConfig _shipped = ConfigManager.NewsletterStudio;
         private int _id;
 
+        /// <summary>Reads the test's config before a request exists: from then on Mono reads the web configuration.</summary>
         public SendRuleTests()
         {
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
@@ -135,7 +139,7 @@ namespace NewsletterStudio.Tests
         public void Dispose()
         {
             SendNewsletterService.SentUnique -= OnSent;
-            ConfigManager.NewsletterStudio = null;
+            ConfigManager.NewsletterStudio = _shipped;
             HttpContext.Current = null;
         }
 

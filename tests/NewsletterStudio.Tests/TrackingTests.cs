@@ -113,6 +113,8 @@ namespace NewsletterStudio.Tests
     [Collection("Data")]
     public class TrackingRuleTests : IDisposable
     {
+        private readonly Bll.Configuration.NewsletterStudioConfig _shipped = Bll.ConfigManager.NewsletterStudio;
+
         public TrackingRuleTests()
         {
             SendRuleTests.Configure(25);
@@ -120,7 +122,7 @@ namespace NewsletterStudio.Tests
 
         public void Dispose()
         {
-            Bll.ConfigManager.NewsletterStudio = null;
+            Bll.ConfigManager.NewsletterStudio = _shipped;
         }
 
         [Fact]
