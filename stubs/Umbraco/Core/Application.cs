@@ -68,7 +68,10 @@ namespace Umbraco.Core
             GlobalConfiguration.Configuration.EnsureInitialized();
 
             foreach (var handler in ApplicationEventsResolver.Current.ApplicationEventHandlers)
+            {
                 handler.OnApplicationStarting(this, ApplicationContext.Current);
+                umbraco.BusinessLogic.Log.Add(umbraco.BusinessLogic.LogTypes.System, 0, "ApplicationStarting ran: " + handler.GetType().FullName);
+            }
         }
 
         /// <summary>Refused back-office requests ask for HTTP Basic credentials.</summary>
