@@ -18,7 +18,10 @@ namespace NewsletterStudio.Tests
         {
             var db = DatabaseFactory.GetNewDatabaseInstance();
             foreach (var table in new[] { "ns_trackingitems", "ns_emailtrackingitems", "ns_subscribers", "ns_subscriptions", "ns_newsletters" })
-                db.Execute("DROP TABLE IF EXISTS " + table);
+                // Not DROP TABLE IF EXISTS: the note it leaves for a missing table comes back in a
+                // character set MySql.Data 6.9 cannot read.
+                if (db.ExecuteScalar<int>("SELECT COUNT(*) FROM information_schema.tables WHERE table_schema = DATABASE() AND table_name = @0", table) > 0)
+                    db.Execute("DROP TABLE " + table);
             new DatabaseDefaultSchema().CreateTables();
         }
 
