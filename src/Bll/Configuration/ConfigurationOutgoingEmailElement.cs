@@ -42,7 +42,6 @@ namespace NewsletterStudio.Bll.Configuration
         public string SendConnectionTestEmailsTo
         {
             get { return (string)this["sendConnectionTestEmailsTo"]; }
-            set { this["sendConnectionTestEmailsTo"] = value; }
         }
     }
 }

@@ -195,29 +195,25 @@ namespace Umbraco.Core.Models
     public enum DataTypeDatabaseType
     {
         Integer,
-        Date,
         Nvarchar,
         Ntext
     }
 
     public interface IDataTypeDefinition : IEntity
     {
-        string Name { get; set; }
+        string Name { get; }
         string PropertyEditorAlias { get; }
-        DataTypeDatabaseType DatabaseType { get; set; }
     }
 
     public class DataTypeDefinition : IDataTypeDefinition
     {
         public int Id { get; internal set; }
-        public int ParentId { get; private set; }
         public string Name { get; set; }
         public string PropertyEditorAlias { get; private set; }
         public DataTypeDatabaseType DatabaseType { get; set; }
 
         public DataTypeDefinition(int parentId, string propertyEditorAlias)
         {
-            ParentId = parentId;
             PropertyEditorAlias = propertyEditorAlias;
         }
     }

@@ -9,8 +9,6 @@ using Umbraco.Core.Events;
 using Umbraco.Core.Models.Membership;
 using Umbraco.Core.Persistence;
 using Umbraco.Core.Services;
-using umbraco.businesslogic;
-using umbraco.interfaces;
 
 namespace umbraco.BusinessLogic
 {
@@ -24,7 +22,6 @@ namespace umbraco.BusinessLogic
         public static event SavingEventHandler Saving;
 
         public int Id { get; private set; }
-        public string Name { get; private set; }
         public string LoginName { get; private set; }
         public string Email { get; private set; }
         public string Language { get; private set; }
@@ -38,7 +35,6 @@ namespace umbraco.BusinessLogic
         private User(XElement e)
         {
             Id = (int)e.Attribute("id");
-            Name = (string)e.Attribute("name");
             LoginName = (string)e.Attribute("login");
             _password = (string)e.Attribute("password");
             Email = (string)e.Attribute("email");
@@ -54,7 +50,7 @@ namespace umbraco.BusinessLogic
 
         public Application[] Applications
         {
-            get { return _sections.Select(a => Application.getAll().FirstOrDefault(x => x.alias == a) ?? new Application(a, a, "")).ToArray(); }
+            get { return _sections.Select(a => new Application(a)).ToArray(); }
         }
 
         /// <summary>Gives the user access to a section and stores it.</summary>
@@ -96,26 +92,11 @@ namespace umbraco.BusinessLogic
     /// <summary>A back-office section.</summary>
     public class Application
     {
-        private static List<Application> _all;
-
         public string alias;
-        public string name;
-        public string icon;
 
-        public Application(string alias, string name, string icon)
+        public Application(string alias)
         {
             this.alias = alias;
-            this.name = name;
-            this.icon = icon;
-        }
-
-        /// <summary>The sections the loaded assemblies declare with ApplicationAttribute.</summary>
-        public static List<Application> getAll()
-        {
-            return _all ?? (_all = Utils.TypeFinder.FindClassesOfType<IApplication>()
-                .Select(t => (ApplicationAttribute)Attribute.GetCustomAttribute(t, typeof(ApplicationAttribute)))
-                .Where(a => a != null).OrderBy(a => a.SortOrder)
-                .Select(a => new Application(a.Alias, a.Name, a.Icon)).ToList());
         }
 
         public static DataLayer.ISqlHelper SqlHelper
@@ -140,10 +121,6 @@ namespace Umbraco.Core.Models.Membership
 {
     public interface IUser
     {
-        int Id { get; }
-        string Name { get; }
-        string Email { get; }
-        string Language { get; }
     }
 }
 
@@ -153,12 +130,6 @@ namespace Umbraco.Core.Events
 
     public class SaveEventArgs<TEntity> : EventArgs
     {
-        public IEnumerable<TEntity> SavedEntities { get; private set; }
-
-        public SaveEventArgs(TEntity entity)
-        {
-            SavedEntities = new[] { entity };
-        }
     }
 }
 
@@ -176,7 +147,7 @@ namespace Umbraco.Core.Services
         public void Save(IUser user)
         {
             ((umbraco.BusinessLogic.User)user).Save();
-            if (SavedUser != null) SavedUser(this, new SaveEventArgs<IUser>(user));
+            if (SavedUser != null) SavedUser(this, new SaveEventArgs<IUser>());
         }
     }
 }

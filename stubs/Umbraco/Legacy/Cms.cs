@@ -51,13 +51,11 @@ namespace umbraco.cms.businesslogic.web
         private const string StoreFile = "stylesheets.xml";
 
         public int Id { get; private set; }
-        public string Text { get; private set; }
         internal string FilePath { get; private set; }
 
         private StyleSheet(XElement e)
         {
             Id = (int)e.Attribute("id");
-            Text = (string)e.Attribute("name");
             FilePath = IOHelper.MapPath((string)e.Attribute("path"));
         }
 
@@ -134,25 +132,22 @@ namespace umbraco.cms.businesslogic.member
     public class Member
     {
         public int Id { get; private set; }
-        public string Text { get; private set; }
-        public string Email { get; private set; }
 
         public static Member GetMemberFromEmail(string email)
         {
             var member = new MemberService().GetByEmail(email);
-            return member == null ? null : new Member { Id = member.Id, Text = member.Name, Email = member.Email };
+            return member == null ? null : new Member { Id = member.Id };
         }
     }
 
     public class MemberGroup
     {
         public int Id { get; private set; }
-        public string Text { get; private set; }
 
         public static MemberGroup GetByName(string name)
         {
             var group = new MemberGroupService().GetAll().FirstOrDefault(g => g.Name == name);
-            return group == null ? null : new MemberGroup { Id = group.Id, Text = group.Name };
+            return group == null ? null : new MemberGroup { Id = group.Id };
         }
     }
 }
@@ -236,16 +231,12 @@ namespace umbraco.NodeFactory
     /// <summary>A published page.</summary>
     public class Node
     {
-        public int Id { get; private set; }
-        public string Name { get; private set; }
         public string NiceUrl { get; private set; }
 
-        /// <summary>Opens the page; an unknown id gives a node with Id 0 and url "#".</summary>
+        /// <summary>Opens the page; an unknown id gives url "#".</summary>
         public Node(int id)
         {
             var content = (Content)new ContentService().GetById(id);
-            Id = content == null ? 0 : id;
-            Name = content == null ? null : content.Name;
             NiceUrl = content == null ? "#" : content.Url;
         }
     }

@@ -16,22 +16,14 @@ namespace Umbraco.Web.Trees
     public class TreeAttribute : Attribute
     {
         public string ApplicationAlias { get; private set; }
-        public string Alias { get; private set; }
         public string Title { get; private set; }
         public string IconClosed { get; private set; }
-        public string IconOpen { get; private set; }
-        public bool Initialize { get; private set; }
-        public int SortOrder { get; private set; }
 
         public TreeAttribute(string appAlias, string alias, string title, string iconClosed, string iconOpen, bool initialize, int sortOrder)
         {
             ApplicationAlias = appAlias;
-            Alias = alias;
             Title = title;
             IconClosed = iconClosed;
-            IconOpen = iconOpen;
-            Initialize = initialize;
-            SortOrder = sortOrder;
         }
     }
 
@@ -161,7 +153,6 @@ namespace umbraco.interfaces
         string Alias();
         bool Execute(string packageName, System.Xml.XmlNode xmlData);
         bool Undo(string packageName, System.Xml.XmlNode xmlData);
-        System.Xml.XmlNode SampleXml();
     }
 }
 
@@ -170,17 +161,8 @@ namespace umbraco.businesslogic
     [AttributeUsage(AttributeTargets.Class)]
     public class ApplicationAttribute : Attribute
     {
-        public string Alias { get; private set; }
-        public string Name { get; private set; }
-        public string Icon { get; private set; }
-        public int SortOrder { get; private set; }
-
         public ApplicationAttribute(string alias, string name, string icon, int sortOrder)
         {
-            Alias = alias;
-            Name = name;
-            Icon = icon;
-            SortOrder = sortOrder;
         }
     }
 }
@@ -196,14 +178,12 @@ namespace umbraco.BusinessLogic.Actions
 
     public class ActionDelete : IAction
     {
-        public static readonly ActionDelete Instance = new ActionDelete();
         public string Alias { get { return "delete"; } }
         public string Icon { get { return "delete"; } }
     }
 
     public class ActionRefresh : IAction
     {
-        public static readonly ActionRefresh Instance = new ActionRefresh();
         public string Alias { get { return "refreshNode"; } }
         public string Icon { get { return "refresh"; } }
     }

@@ -184,13 +184,9 @@ namespace NewsletterStudio.Infrastucture.Data.PetaPoco
         /// </summary>
         public Page<T> Page<T>(long page, long itemsPerPage, Sql sqlCount, Sql sql)
         {
-            var total = ExecuteScalar<long>(sqlCount);
             return new Page<T>
             {
-                CurrentPage = page,
-                ItemsPerPage = itemsPerPage,
-                TotalItems = total,
-                TotalPages = (total + itemsPerPage - 1) / itemsPerPage,
+                TotalItems = ExecuteScalar<long>(sqlCount),
                 Items = Fetch<T>(sql)
             };
         }

@@ -7,10 +7,7 @@ namespace NewsletterStudio.Infrastucture.Data.PetaPoco
     /// </summary>
     public class Page<T>
     {
-        public long CurrentPage { get; set; }
-        public long ItemsPerPage { get; set; }
         public long TotalItems { get; set; }
-        public long TotalPages { get; set; }
         public List<T> Items { get; set; }
     }
 }

@@ -17,10 +17,6 @@ namespace NewsletterStudio.Infrastucture.Data.PetaPoco
         private readonly List<object> _args = new List<object>();
         private bool _hasWhere;
 
-        public Sql()
-        {
-        }
-
         public Sql(string sql, params object[] args)
         {
             Append(sql, args);

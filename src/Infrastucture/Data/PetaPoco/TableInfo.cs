@@ -1,11 +1,9 @@
 namespace NewsletterStudio.Infrastucture.Data.PetaPoco
 {
     /// <summary>
-    /// The table a type maps to, as an IMapper fills it in.
+    /// The table a type maps to, as IMapper names it.
     /// </summary>
     public class TableInfo
     {
-        public string TableName { get; set; }
-        public string PrimaryKey { get; set; }
     }
 }
