@@ -6,6 +6,10 @@ using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+// The tests share one running site and its settings (a settings save swaps the SMTP servers a starting send-out
+// reads): one test class at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace NewsletterStudio.Tests
 {
     /// <summary>
