@@ -27,31 +27,32 @@ namespace NewsletterStudio.Bll
         {
             try
             {
-                MailMessage msg = new MailMessage();
-                msg.From = new MailAddress(ConfigManager.NewsletterStudio.OutgoingEmail.SendConnectionTestEmailsTo);
-                msg.To.Add(ConfigManager.NewsletterStudio.OutgoingEmail.SendConnectionTestEmailsTo);
-                msg.Subject = "Newsletter Studio Test";
-                msg.Body =  "This is a Newsletter Studio test e-mail sent to: newsletter@mailtest.example. "+
-                            "This mailbox does not exist but the server will not return an error so this will indicate that the "+
-                            "SMTP-server is working. If you want to use another email than the defualt one. Please set the "+
-                            "/newsletterStudio/outgoingEmail/sendConnectionTestEmailsTo-attritue in /conifg/newsletterStudio.config "+
-                            "to the perfered email. \r\n";
-                SmtpClient smtpClient = new SmtpClient();
-                if (!String.IsNullOrEmpty(host))
+                using (MailMessage msg = new MailMessage())
                 {
-                    smtpClient.Host = host;
-                    // A port of zero or below keeps the client's default port.
-                    if (port > 0)
-                        smtpClient.Port = port;
-                    smtpClient.EnableSsl = ssl;
-                    if (!String.IsNullOrEmpty(username))
-                        smtpClient.Credentials = new NetworkCredential(username, password);
-                }
+                    msg.From = new MailAddress(ConfigManager.NewsletterStudio.OutgoingEmail.SendConnectionTestEmailsTo);
+                    msg.To.Add(ConfigManager.NewsletterStudio.OutgoingEmail.SendConnectionTestEmailsTo);
+                    msg.Subject = "Newsletter Studio Test";
+                    msg.Body =  "This is a Newsletter Studio test e-mail sent to: newsletter@mailtest.example. "+
+                                "This mailbox does not exist but the server will not return an error so this will indicate that the "+
+                                "SMTP-server is working. If you want to use another email than the defualt one. Please set the "+
+                                "/newsletterStudio/outgoingEmail/sendConnectionTestEmailsTo-attritue in /conifg/newsletterStudio.config "+
+                                "to the perfered email. \r\n";
+                    using (SmtpClient smtpClient = new SmtpClient())
+                    {
+                        if (!String.IsNullOrEmpty(host))
+                        {
+                            smtpClient.Host = host;
+                            // A port of zero or below keeps the client's default port.
+                            if (port > 0)
+                                smtpClient.Port = port;
+                            smtpClient.EnableSsl = ssl;
+                            if (!String.IsNullOrEmpty(username))
+                                smtpClient.Credentials = new NetworkCredential(username, password);
+                        }
 
-                smtpClient.Send(msg);
-                // Dispose is skipped when Send throws, because that path goes straight to the
-                // catch.
-                smtpClient.Dispose();
+                        smtpClient.Send(msg);
+                    }
+                }
 
                 return true;
             }

@@ -349,24 +349,30 @@ namespace NewsletterStudio.Services
     public class SendNewsLetterServiceFactory
     {
         /// <summary>
-        /// Static and unlocked; entries are never removed.
+        /// Static and locked on every use; entries are never removed.
         /// </summary>
         private static Dictionary<int, SendNewsletterService> services = new Dictionary<int, SendNewsletterService>();
 
         public static SendNewsletterService GetService(int newsletterId)
         {
-            if (!services.ContainsKey(newsletterId))
+            lock (services)
             {
-                var service = new SendNewsletterService(newsletterId);
-                services.Add(newsletterId, service);
-            }
+                if (!services.ContainsKey(newsletterId))
+                {
+                    var service = new SendNewsletterService(newsletterId);
+                    services.Add(newsletterId, service);
+                }
 
-            return services[newsletterId];
+                return services[newsletterId];
+            }
         }
 
         public static bool HasServiceFor(int newsletterId)
         {
-            return services.ContainsKey(newsletterId);
+            lock (services)
+            {
+                return services.ContainsKey(newsletterId);
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using NewsletterStudio.Services.Mail;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace NewsletterStudio.Tests
@@ -30,6 +31,8 @@ namespace NewsletterStudio.Tests
         [InlineData(2, "Out of Office", "Undeliverable", BounceType.HardBounce)]
         [InlineData(2, "Out of Office", "Re", BounceType.Unknown)]
         [InlineData(1, "452 4.2.2 Mailbox over quota", "554 5.7.1 Rejected", BounceType.HardBounce)]
+        [InlineData(1, "\n\n--b1--", "\n\n--b1\nContent-Type: text/rfc822-headers\n\nMessage-ID: <550.1@example.com>\n--b1--", BounceType.SoftBounce)]
+        [InlineData(0, "Final-Recipient: rfc822; receiver@example.com", "To: Receiver <receiver@example.com>", BounceType.HardBounce)]
         public void ProcessRawBody_finds_the_receiver_and_the_bounce_type(int mail, string from, string to, BounceType type)
         {
             var message = Pop3BounceMessage.CreateMessage(1);
@@ -58,6 +61,26 @@ namespace NewsletterStudio.Tests
             Assert.Equal("2 BounceHandler: Hard Bounce|3 |3 ", string.Join("|", emails.Select(e => SiteClient.Scalar("select concat(Status, ' ', ifnull(Error, '')) from ns_emailtrackingitems where Email = @0", e))));
             Assert.Equal("2 1|1 0|1 0", string.Join("|", emails.Select(e => SiteClient.Scalar("select concat(Status, ' ', ErrorCount) from ns_subscribers where Email = @0", e))));
             Assert.Empty(Directory.GetFiles(Maildir, sent.Tag + "*", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void HandleBounces_page_fails_at_once_when_the_mailbox_refuses_the_password()
+        {
+            var site = new SiteClient();
+            var original = (JObject)site.Api("Settings/GetGeneralSettings");
+            var changed = (JObject)original.DeepClone();
+            changed["bouncePassword"] = "wrong";
+            site.Api("Settings/SaveGeneralSettings", changed);
+            try
+            {
+                var page = site.Http.GetAsync("App_Plugins/NewsletterStudio/Pages/HandleBounces.aspx");
+                Assert.True(page.Wait(TimeSpan.FromSeconds(30)));
+                Assert.False(page.Result.IsSuccessStatusCode);
+            }
+            finally
+            {
+                site.Api("Settings/SaveGeneralSettings", original);
+            }
         }
     }
 }

@@ -12,6 +12,8 @@ using NewsletterStudio.Core.Model;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Infrastucture.Events;
 using NewsletterStudio.Services;
+using NewsletterStudio.Services.RenderTasks;
+using NewsletterStudio.Services.RenderTasks.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -247,6 +249,28 @@ namespace NewsletterStudio.Tests
             Assert.Equal(NewsletterStatus.Sent, Run(service, NewsletterStatus.Sent, NewsletterStatus.Error).Status);
             Assert.Equal(3, Items(EmailTrackingStatus.Sent).Count);
             Assert.Equal(3, _sent.Select(m => m.To[0].Address).Distinct().Count());
+        }
+
+        [Fact]
+        public void A_newsletter_with_no_list_chosen_is_not_valid_for_sending()
+        {
+            var errors = new List<string>();
+            Assert.False(new Newsletter { EmailFrom = "news@example.net", EmailSubject = "Hi", MessageBody = "<p>Hi</p>" }.ValidForSending(ref errors));
+        }
+
+        [Fact]
+        public void Pre_render_drops_multi_line_comments_keeps_a_missing_page_link_and_tracks_relative_links_on_the_site()
+        {
+            var newsletter = new Newsletter { Id = 7, MessageBody = "<!--[if mso]>\n<p>old</p>\n<![endif]--><a href=\"/{localLink:umb://document/" + Guid.NewGuid().ToString("N") + "}\">gone</a><a href=\"/page\">a</a><a href=\"//cdn.example.org/x\">b</a>" };
+            var result = new RenderResult(newsletter);
+            ConfigManager.NewsletterStudio.ActivateCssInliner = true;
+            foreach (var task in new RenderTask[] { new CssPremailerRenderTask(), new ReplaceLocalLinksRenderTask(), new AddClickTagsRenderTask() })
+                task.ProcessPreRender(result, new RenderTaskParameters { Newsletter = newsletter });
+
+            Assert.DoesNotContain("old", result.MessageBody);
+            Assert.Contains("url=" + HttpUtility.UrlEncode("http://127.0.0.1/{localLink:umb://document/"), result.MessageBody);
+            Assert.Contains("url=" + HttpUtility.UrlEncode("http://127.0.0.1/page") + "\"", result.MessageBody);
+            Assert.Contains("url=" + HttpUtility.UrlEncode("http://cdn.example.org/x") + "\"", result.MessageBody);
         }
     }
 }

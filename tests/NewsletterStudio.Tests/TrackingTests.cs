@@ -9,6 +9,7 @@ using NewsletterStudio.Core.Model;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Infrastucture.Data;
 using NewsletterStudio.Infrastucture.Services;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace NewsletterStudio.Tests
@@ -25,7 +26,7 @@ namespace NewsletterStudio.Tests
         public class SentOut
         {
             public readonly int Id;
-            public readonly string[] Emails = SendTests.Emails(3);
+            public readonly string[] Emails = SendTests.Emails(3).Select(e => e.Replace("r3.", "r3+news.")).ToArray();
 
             public SentOut()
             {
@@ -93,6 +94,9 @@ namespace NewsletterStudio.Tests
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.Equal("http://example.com/page?x=1", response.Headers.Location.ToString());
             Assert.Equal(new[] { 1L, 1L }, new[] { Tracked(_sent.Emails[1], TrackingType.Open), Tracked(_sent.Emails[1], TrackingType.Click) });
+
+            var elsewhere = _reader.GetAsync(Regex.Replace(Link(_sent.Emails[1], "example.com"), "url=[^&]*", "url=" + WebUtility.UrlEncode("http://elsewhere.example.org/"))).Result;
+            Assert.NotEqual(HttpStatusCode.Redirect, elsewhere.StatusCode);
         }
 
         [Fact]
@@ -104,8 +108,24 @@ namespace NewsletterStudio.Tests
 
             var unsubscribe = _reader.GetAsync(Link(_sent.Emails[2], "unsubscribe.aspx")).Result.Headers.Location;
             Assert.StartsWith(SiteClient.BaseUrl + Pages + "tracking/unsubscribe.aspx?", unsubscribe.ToString());
-            _reader.GetAsync(unsubscribe).Result.EnsureSuccessStatusCode();
+            var site = new SiteClient();
+            var original = (JObject)site.Api("Settings/GetGeneralSettings");
+            var changed = (JObject)original.DeepClone();
+            changed["unsubscribeConfirmationUrl"] = "http://example.org/bye";
+            site.Api("Settings/SaveGeneralSettings", changed);
+            try
+            {
+                var confirm = _reader.GetAsync(unsubscribe).Result.Headers.Location;
+                Assert.Equal(_sent.Emails[2], WebUtility.UrlDecode(Regex.Match(confirm.Query, "email=([^&]*)").Groups[1].Value));
+            }
+            finally
+            {
+                site.Api("Settings/SaveGeneralSettings", original);
+            }
             Assert.Equal(SubscriberStatus.Unsubscribed, Convert.ToInt32(status()));
+            // Once the address is gone from the list, a link without its lists says so.
+            SiteClient.Scalar("DELETE FROM ns_subscribers WHERE Email = @0", _sent.Emails[2]);
+            Assert.Contains("already unsubscribed", _reader.GetStringAsync(Regex.Replace(unsubscribe.ToString(), "&sb=[^&]*", "")).Result);
         }
     }
 
@@ -123,6 +143,14 @@ namespace NewsletterStudio.Tests
         public void Dispose()
         {
             Bll.ConfigManager.NewsletterStudio = _shipped;
+        }
+
+        [Fact]
+        public void AddTrackingItem_stores_an_open_as_an_open()
+        {
+            var id = DataFixture.Newsletter().Id;
+            Assert.True(new TrackingService(new TrackingItemRepository()).AddTrackingItem(id, "open@example.org", TrackingType.Open, ""));
+            Assert.Equal(new[] { 1, 0 }, new[] { TrackingType.Open, TrackingType.Click }.Select(t => new TrackingItemRepository().CountBy(id, "open@example.org", (int)t)));
         }
 
         [Fact]

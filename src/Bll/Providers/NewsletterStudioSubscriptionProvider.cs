@@ -81,7 +81,7 @@ namespace NewsletterStudio.Bll.Providers
 
             int id = Convert.ToInt32(this.GetProviderDataKeyFromSubscriptionId(subscribeListId));
 
-            return String.Format("/umbraco/newsletterstudio/pages/subscription.aspx?id={0}" + "&searchEmail={1}", id, email);
+            return String.Format("/umbraco/newsletterstudio/pages/subscription.aspx?id={0}" + "&searchEmail={1}", id, System.Web.HttpUtility.UrlEncode(email));
         }
 
         /// <summary>

@@ -49,8 +49,8 @@ namespace NewsletterStudio.Core.Model
         {
             bool valid = this.ValidForSubscription(ref errs);
             
-            // Only an empty string counts as no list; a null SubscriptionAlias passes this check.
-            if(valid && this.SubscriptionAlias == "")
+            // A null or empty SubscriptionAlias means no list.
+            if(valid && string.IsNullOrEmpty(this.SubscriptionAlias))
                 errs.Add("No subscriberlist was selected");
 
             return errs.Count == 0;

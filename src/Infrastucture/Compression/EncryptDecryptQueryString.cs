@@ -18,13 +18,16 @@ namespace NewsletterStudio.Infrastucture.Compression
 		{
 			byte[] inputByteArray = new byte[stringToDecrypt.Length + 1];
 			key = Encoding.UTF8.GetBytes(sEncryptionKey);
-			DESCryptoServiceProvider des = new DESCryptoServiceProvider();
 			inputByteArray = Convert.FromBase64String(stringToDecrypt);
-			MemoryStream ms = new MemoryStream();
-			CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, IV), CryptoStreamMode.Write);
-			cs.Write(inputByteArray, 0, inputByteArray.Length);
-			cs.FlushFinalBlock();
-			return Encoding.UTF8.GetString(ms.ToArray());
+			using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
+			using (ICryptoTransform decryptor = des.CreateDecryptor(key, IV))
+			using (MemoryStream ms = new MemoryStream())
+			using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
+			{
+				cs.Write(inputByteArray, 0, inputByteArray.Length);
+				cs.FlushFinalBlock();
+				return Encoding.UTF8.GetString(ms.ToArray());
+			}
 		}
 
 		[Obsolete("Please use the new SimpleAES-encryption", true)]

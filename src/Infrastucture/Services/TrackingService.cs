@@ -67,7 +67,7 @@ namespace NewsletterStudio.Infrastucture.Services
         }
 
         /// <summary>
-        /// Returns true only when the click item is saved; handlers can cancel before anything is
+        /// Returns true only when the item is saved; handlers can cancel before anything is
         /// written.
         /// </summary>
         public bool AddTrackingItem(int newsletterId, string email, TrackingType trackingType, string url)
@@ -112,7 +112,7 @@ namespace NewsletterStudio.Infrastucture.Services
             {
                 NewsletterId = newsletterId,
                 Email = email,
-                TrackingType = (int)TrackingType.Click,
+                TrackingType = (int)trackingType,
                 Url = GAUrlBuilder.StripTrackingFromUrl(url),
                 CreatedDate = DateTime.Now
             };

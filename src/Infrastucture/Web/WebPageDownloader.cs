@@ -12,14 +12,18 @@ namespace NewsletterStudio.Infrastucture.Web
             try
             {
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                string charset = response.CharacterSet;
-                var enc = Encoding.GetEncoding(charset);
-
-                using (StreamReader loResponseStream = new StreamReader(response.GetResponseStream(), enc))
+                string charset;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    responseData = loResponseStream.ReadToEnd();
-                    loResponseStream.Close();
+                    charset = response.CharacterSet;
+                    // No charset in the response: read as UTF-8, the charset in the html content decides below.
+                    var enc = string.IsNullOrEmpty(charset) ? Encoding.UTF8 : Encoding.GetEncoding(charset);
+
+                    using (StreamReader loResponseStream = new StreamReader(response.GetResponseStream(), enc))
+                    {
+                        responseData = loResponseStream.ReadToEnd();
+                        loResponseStream.Close();
+                    }
                 }
 
                 var parser = new CharsetParser(responseData);

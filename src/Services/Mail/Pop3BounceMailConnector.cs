@@ -78,7 +78,7 @@ namespace NewsletterStudio.Services.Mail
         public void PullList()
         {
             if (_tcpClient == null) { Connect(); }
-            Loggon();
+            if (!Loggon()) throw new InvalidOperationException("Could not log in to the bounce mailbox " + User + " on " + Host);
             SendToClient("LIST");
 
             // Skips the "+OK" status line that comes before the listing.

@@ -45,7 +45,7 @@ namespace NewsletterStudio.Services.Mail
             // then From, then the most frequent other To address.
             if (string.IsNullOrEmpty(ReceiverEmail))
             {
-                pattern = "To: *. <?(\\b[A-Z0-9._%+-]+@[A-Z0-9.-]+\\.[A-Z]{2,4}\\b)>?";
+                pattern = "To: *.*?<?(\\b[A-Z0-9._%+-]+@[A-Z0-9.-]+\\.[A-Z]{2,4}\\b)>?";
                 foreach (Match m in Regex.Matches(rawBody, pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled))
                 {
                     if (m.Groups[1].Value != bounceMailBox)
@@ -88,13 +88,13 @@ namespace NewsletterStudio.Services.Mail
         /// </summary>
         public BounceType FigureOutBounceType(IBounceMessage message)
         {
-            var pattern = "Diagnostic-Code:([^']*)";
+            var pattern = "Diagnostic-Code:([^\\r\\n]*)";
             Match match = Regex.Match(message.RawBody, pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled);
             string diagnosticCode = "";
             if (match.Success)
             {
-                // Group 0 keeps "Diagnostic-Code:" and the rest of the body up to an apostrophe,
-                // so the codes below can match text past the diagnostic line.
+                // Group 0 keeps "Diagnostic-Code:" and the rest of its line, so the codes below
+                // match the diagnostic line only.
                 diagnosticCode = match.Groups[0].Value;
             }
             if(!string.IsNullOrEmpty(diagnosticCode))

@@ -34,8 +34,12 @@ namespace NewsletterStudio.Services.RenderTasks.Tasks
                 return string.Format("href=\"{0}\"", link); //return link as is
             }
 
-            //ensure there is a scheme in front of the link
-            if(!link.StartsWith("http"))
+            //ensure there is a scheme (and for a root-relative link, the host) in front of the link
+            if(link.StartsWith("//"))
+                link = ProtocolAndHost.Scheme + ":" + link;
+            else if(link.StartsWith("/"))
+                link = ProtocolAndHost + link.Substring(1);
+            else if(!link.StartsWith("http"))
                 link = "http://" + link;        
             
             link = UrlEncoder.Encode(link);

@@ -12,7 +12,7 @@ namespace NewsletterStudio.Services.RenderTasks.Tasks
             // separately, not everything from the first one to the last.
             if (ConfigManager.NewsletterStudio.ActivateCssInliner)
             {
-                var cleanedString = Regex.Replace(renderResult.MessageBody, "<!--.*?-->", string.Empty, RegexOptions.Multiline);
+                var cleanedString = Regex.Replace(renderResult.MessageBody, "<!--.*?-->", string.Empty, RegexOptions.Singleline);
 
                 renderResult.MessageBody = new CssInlineHelper().InlineCss(cleanedString);
             }

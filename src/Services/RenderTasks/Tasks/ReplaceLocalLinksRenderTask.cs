@@ -33,9 +33,14 @@ namespace NewsletterStudio.Services.RenderTasks.Tasks
                 var docUdi = UmbracoUdi.Parse(localLink);
 
                 var umbHelper = new UmbracoHelper(UmbracoContext.Current);
-                // TypedContent returns null for unpublished or missing content, and then this line
-                // throws.
-                output = umbHelper.TypedContent(docUdi.GuidId).Url;
+                // TypedContent returns null for unpublished or missing content: the link is then
+                // left as it is.
+                var content = umbHelper.TypedContent(docUdi.GuidId);
+                if (content == null)
+                {
+                    return match.Value;
+                }
+                output = content.Url;
             }
 
             // URLs that are already absolute, for example with multi-domain setups, are kept.

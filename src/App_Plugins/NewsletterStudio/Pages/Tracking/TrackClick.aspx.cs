@@ -2,7 +2,9 @@ using NewsletterStudio.Core.Model;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Infrastucture.Data;
 using NewsletterStudio.Infrastucture.Services;
+using NewsletterStudio.Services.RenderTasks;
 using System;
+using System.Net.Mail;
 
 namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages.Tracking
 {
@@ -17,11 +19,12 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages.Tracking
         protected void Page_Load(object sender, EventArgs e)
         {
             _trackingService = new TrackingService(GlobalFactory.Current.TrackingItemRepository);
-            if (ProccessQueryString())
+            bool okToTrack = ProccessQueryString();
+            if (okToTrack)
             {
                 _trackingService.AddTrackingItem(_newsletterId, _email, TrackingType.Click, _urlDecoded);
             }
-            if (Request.QueryString["url"] != null)
+            if (Request.QueryString["url"] != null && okToTrack && IsLinkOfTheNewsletter())
             {
                 Response.Redirect(_urlDecoded.Replace("&amp;", "&"));
             }
@@ -57,6 +60,23 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages.Tracking
             }
 
             return okToTrack;
+        }
+
+        //Only a link that the newsletter, as sent to this receiver, holds is followed, so the page sends no one to another site.
+        private bool IsLinkOfTheNewsletter()
+        {
+            try
+            {
+                var newsletter = GlobalFactory.Current.NewsletterRepository.GetById(_newsletterId);
+                var trackingItem = GlobalFactory.Current.EmailTrackingItemRepository.GetBy(_email, _newsletterId);
+                string body = new RenderEngine(newsletter).Render(trackingItem, new MailMessage()).MessageBody;
+                return body.Contains("url=" + new HttpUtilityUrlEncoder().Encode(Request.QueryString["url"]) + "\"");
+            }
+            catch (Exception)
+            {
+                // no such newsletter, or it was not sent to this receiver
+                return false;
+            }
         }
     }
 }

@@ -35,11 +35,11 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages.Tracking
                     string redirectLink;
                     if (redirectUrl.Contains("?"))
                     {
-                        redirectLink = string.Format("{0}&email={1}", redirectUrl, _email);
+                        redirectLink = string.Format("{0}&email={1}", redirectUrl, Server.UrlEncode(_email));
                     }
                     else
                     {
-                        redirectLink = string.Format("{0}?email={1}", redirectUrl, _email);
+                        redirectLink = string.Format("{0}?email={1}", redirectUrl, Server.UrlEncode(_email));
                     }
                     Response.Redirect(redirectLink);
                 }
@@ -50,7 +50,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages.Tracking
             }
             else
             {
-                if (_subscriptionAliases.Contains(new Bll.Providers.UmbracoLegacySubscriptionProvider().UniqueName))
+                if ((_subscriptionAliases ?? subscriptionAlias).Contains(new Bll.Providers.UmbracoLegacySubscriptionProvider().UniqueName))
                 {
                     Response.Write(_localization.Get("ns_unsubscribeIssue"));
                     return;
