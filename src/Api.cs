@@ -107,7 +107,7 @@ namespace NewsletterStudio
 
         public static string ExtractNameFromEmail(string email)
         {
-            return Common.UpperCaseFirstCharInEachWord(email.Substring(0, email.IndexOf("@")).Replace(".", " "));
+            return Common.UpperCaseFirstCharInEachWord((email ?? "").Split('@')[0].Replace(".", " "));
         }
         #endregion
 

@@ -29,7 +29,7 @@ namespace NewsletterStudio.Umbraco
             newsletterService.RemoveById(id);
             
             // The dashboard is reopened after the delete, away from the removed newsletter.
-            ClientTools.Scripts.OpenDashboard("newsletterstudio");
+            BasePage.Current.ClientTools.OpenDashboard("newsletterstudio");
             return true;
         }
     }

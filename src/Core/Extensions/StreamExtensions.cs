@@ -20,9 +20,11 @@ namespace NewsletterStudio.Core.Extensions
             if (bytes[0] == 0xef && bytes[1] == 0xbb && bytes[2] == 0xbf)
                 enc = Encoding.UTF8;
             else if (bytes[0] == 0xfe && bytes[1] == 0xff)
+                enc = Encoding.BigEndianUnicode;
+            else if (bytes[0] == 0xff && bytes[1] == 0xfe)
                 enc = Encoding.Unicode;
             else if (bytes[0] == 0 && bytes[1] == 0 && bytes[2] == 0xfe && bytes[3] == 0xff)
-                enc = Encoding.UTF32;
+                enc = new UTF32Encoding(true, true);
             else if (bytes[0] == 0x2b && bytes[1] == 0x2f && bytes[2] == 0x76)
                 enc = Encoding.UTF7;
             // Rewinds so the caller reads from the beginning, which requires a seekable stream.

@@ -29,7 +29,7 @@ namespace NewsletterStudio.Infrastucture.Services
         {
             var response = new AddListOfSubscribersResponse();
 
-            // Count is taken before saving; an empty list makes First below throw.
+            // Count is taken before saving; an empty list has no duplicates.
             response.TotalAddCount = list.Count();
 
             // save subscribers
@@ -40,7 +40,7 @@ namespace NewsletterStudio.Infrastucture.Services
             }
 
             // check for duplicates
-            response.Duplicates = _subscriberRepository.GetDuplicates(list.First().SubscriptionId);
+            response.Duplicates = list.Any() ? _subscriberRepository.GetDuplicates(list.First().SubscriptionId) : new List<Subscriber>();
 
             //Delete duplicates
             var ids = response.Duplicates.Select(x => x.Id);

@@ -122,20 +122,25 @@ namespace NewsletterStudio.Umbraco.WebAPI
                 GlobalFactory.Current.JsonSerializer.Deserialize<ImportSubscribersFileRequest>(result.FormData["model"]);
             // Only the first uploaded file is read; any further files stay in the temp folder.
             var fStream = System.IO.File.Open(result.FileData[0].LocalFileName, System.IO.FileMode.Open);
+            try
+            {
+                var service = new ImportSubscribersFileService(GlobalFactory.Current.SubscriberRepository);
+                var serviceResponse = service.ImportFileFromPath(new Infrastucture.Services.DTO.ImportSubscibersFileDTO()
+                    {
+                        FileStream = fStream,
+                        ImportSubscribersType = dto.ImportSubscribersType,
+                        MailingListId = dto.MailingListId
+                    });
 
-            var service = new ImportSubscribersFileService(GlobalFactory.Current.SubscriberRepository);
-            var serviceResponse = service.ImportFileFromPath(new Infrastucture.Services.DTO.ImportSubscibersFileDTO()
-                {
-                    FileStream = fStream,
-                    ImportSubscribersType = dto.ImportSubscribersType,
-                    MailingListId = dto.MailingListId
-                });
-
-            // The stream must be closed before the delete, because the open handle would otherwise
-            // block removing the temporary file.
-            fStream.Close();
-            System.IO.File.Delete(result.FileData[0].LocalFileName);
-            return Request.CreateResponse(HttpStatusCode.OK, serviceResponse);
+                return Request.CreateResponse(HttpStatusCode.OK, serviceResponse);
+            }
+            finally
+            {
+                // The stream must be closed before the delete, because the open handle would
+                // otherwise block removing the temporary file; both also happen when the import throws.
+                fStream.Close();
+                System.IO.File.Delete(result.FileData[0].LocalFileName);
+            }
         }
     }
 }

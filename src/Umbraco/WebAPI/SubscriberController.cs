@@ -135,9 +135,7 @@ namespace NewsletterStudio.Umbraco.WebAPI
             {
                 var resp = new ApiResponse();
                 resp.Message = Localize.Get("ns_subscribersNotRemoved");
-                // Success stays true here, so clients must go by the 400 status code rather than
-                // this flag.
-                resp.Success = true;
+                resp.Success = false;
 
                 return request.CreateResponse(HttpStatusCode.BadRequest, resp);
             }
