@@ -22,7 +22,7 @@ namespace NewsletterStudio.Web
         public Pager(int pageSize)
         {
             _pageSize = pageSize;
-            _page = 1;
+            _page = 0;
             _queryStringParameters = new[] { "page", "Page", "p", "P" };
             
             TryFetchPageFromQueryString();
@@ -33,7 +33,7 @@ namespace NewsletterStudio.Web
         public Pager(string queryStringPatameterName)
         {
             _pageSize = 20; // default page size
-            _page = 1;
+            _page = 0;
             FetchFromQueryString(queryStringPatameterName);
         }
 

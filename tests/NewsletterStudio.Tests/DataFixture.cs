@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using NewsletterStudio.Core.Model;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Infrastucture.Data;
+using NewsletterStudio.Infrastucture.Data.Detection;
 using NewsletterStudio.Infrastucture.Data.Schema;
 using Xunit;
 
@@ -61,6 +62,13 @@ namespace NewsletterStudio.Tests
                 rows("CONCAT(CONSTRAINT_NAME, ' ', TABLE_NAME, '.', COLUMN_NAME, ' ', REFERENCED_TABLE_NAME, '.', REFERENCED_COLUMN_NAME)", "KEY_COLUMN_USAGE WHERE REFERENCED_TABLE_NAME IS NOT NULL"));
             Assert.Equal(new[] { "ns_emailtrackingitems.NCI_EmailTrackingItems_Email.Email", "ns_emailtrackingitems.NCI_EmailTrackingItems_Newsletter_Id1.Newsletter_Id", "ns_newsletters.NCI_Newsletters_ContentNodeId.ContentNodeId", "ns_newsletters.NCI_Newsletters_Status.Status", "ns_trackingitems.NCI_TrackingItems_Email1.Email", "ns_trackingitems.NCI_TrackingItems_NewsletterId1.NewsletterId" },
                 rows("CONCAT(TABLE_NAME, '.', INDEX_NAME, '.', COLUMN_NAME)", "STATISTICS WHERE INDEX_NAME LIKE 'NCI%'"));
+        }
+
+        [Fact]
+        public void Legacy_mysql_connection_string_with_spaces_is_cut_before_its_datalayer()
+        {
+            var info = new LegacyAppSettingsDatabaseDetector { ConnectionString = "server = 127.0.0.1 ; database = ns ; datalayer = MySql" }.DetectServerType();
+            Assert.Equal("server=127.0.0.1;database=ns;", info.ConnectionString);
         }
     }
 }

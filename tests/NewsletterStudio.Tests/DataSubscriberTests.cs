@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Web;
+using NewsletterStudio.Core.Extensions;
 using NewsletterStudio.Core.Model;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Web;
@@ -33,6 +36,26 @@ namespace NewsletterStudio.Tests
             var page = _repo.GetAllSubscribers(list, "", "", new Pager(2, 1));
             Assert.Equal(5, page.TotalCount);
             Assert.Equal(new[] { ids[2], ids[1] }, page.Items.Select(x => x.Id));
+        }
+
+        [Fact]
+        public void Pager_starts_at_the_first_page_when_the_query_string_has_no_page()
+        {
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", "x=3"), new HttpResponse(new StringWriter()));
+            try
+            {
+                Assert.Equal("1 0|1 0|3 40", string.Join("|", new[] { new Pager(10), new Pager("page"), new Pager("x") }.Select(p => p.Page + " " + p.StartRow)));
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
+        public void ToSQLCommaList_quotes_emails_as_they_are_stored()
+        {
+            Assert.Equal("'anna@example.com','O''Neil'", new List<string> { "anna@example.com", "O'Neil" }.ToSQLCommaList());
         }
 
         [Fact]

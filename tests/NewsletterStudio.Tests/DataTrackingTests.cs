@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NewsletterStudio.Core.Model;
+using NewsletterStudio.Core.ViewModels;
 using NewsletterStudio.Infrastucture;
+using NewsletterStudio.Infrastucture.Services;
 using Xunit;
 
 namespace NewsletterStudio.Tests
@@ -95,6 +97,18 @@ namespace NewsletterStudio.Tests
             var r = GlobalFactory.Current.AnalyticsRepository;
 
             Assert.Equal(new[] { 3, 2, 1, 2, 1, 1 }, new[] { r.CountRecivers(newsletter), r.CountSent(newsletter), r.CountErrors(newsletter), r.CountOpened(newsletter), r.CountClicks(newsletter), r.CountUnsubscribe(newsletter) });
+            Assert.Equal(2, GlobalFactory.Current.AnalyticsDetailsRepository.CountUniqueBy(newsletter, (int)TrackingType.Open, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5)));
+        }
+
+        [Fact]
+        public void Analytics_rates_are_zero_without_receivers_or_opens()
+        {
+            var newsletter = DataFixture.Newsletter().Id;
+            Track(newsletter, DataFixture.Unique() + "@example.com", TrackingType.Click, 0, "http://example.com/");
+            var service = new AnalyticsService(GlobalFactory.Current.AnalyticsRepository, GlobalFactory.Current.AnalyticsDetailsRepository, GlobalFactory.Current.NewsletterRepository);
+
+            Assert.Equal("0", service.GetClickSummery(newsletter, 0).Single().ClickRate);
+            Assert.Equal(0, new PercentItemViewModel(0, 0).Percent);
         }
     }
 }

@@ -5,9 +5,11 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using NewsletterStudio.Core.Model;
+using NewsletterStudio.Core.ViewModels;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Infrastucture.Services;
 using NewsletterStudio.Infrastucture.Services.DTO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -203,6 +205,12 @@ namespace NewsletterStudio.Tests
             Assert.True((bool)dashboard["isTrialMode"]);
             Assert.Equal("Newsletter Studio v2.1.6 (trial-mode)", (string)dashboard["headline"]);
         }
+
+        [Fact]
+        public void Dashboard_model_without_any_newsletter_serializes_as_having_none()
+        {
+            Assert.Contains("\"hasAnyNewsletters\":false", JsonConvert.SerializeObject(new DashboardNewsletterMainViewModel()));
+        }
     }
 
     [Collection("Data")]
@@ -231,6 +239,12 @@ namespace NewsletterStudio.Tests
             Assert.Equal(expected.Split('|').Length, response.RealAddCount);
             Assert.Equal(expected, string.Join("|", saved.OrderBy(x => x.Email).Select(x => x.Name + " <" + x.Email + ">")));
             Assert.All(saved, x => Assert.Equal(SubscriberStatus.FromImport, x.Status));
+        }
+
+        [Fact]
+        public void GetFileEncoding_knows_the_little_endian_utf16_byte_order_mark()
+        {
+            Assert.Equal(Encoding.Unicode, ImportSubscribersFileService.GetFileEncoding(new MemoryStream(new byte[] { 0xff, 0xfe, 0x61, 0 })));
         }
     }
 

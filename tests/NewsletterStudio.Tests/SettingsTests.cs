@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using NewsletterStudio.Infrastucture.Data;
 using NewsletterStudio.Infrastucture.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -87,6 +89,24 @@ namespace NewsletterStudio.Tests
 
             Assert.Equal(true, (bool)_site.Api("Settings/Delete", new { alias = newAlias })["success"]);
             Assert.DoesNotContain(newAlias, _site.Api("SettingsTree/GetNodes?id=settingsSkins").Select(x => (string)x["Id"]));
+        }
+
+        [Fact]
+        public void Skin_file_named_with_an_underscore_is_read_by_its_alias_while_open_elsewhere_and_keeps_it_when_saved()
+        {
+            var repo = new SkinFolderRepository();
+            var alias = "My_skin-" + DataFixture.Unique();
+            var file = Path.Combine(Path.GetFullPath(SkinFolderRepository.SkinsStoragePath), alias + ".html");
+            Directory.CreateDirectory(SkinFolderRepository.SkinsStoragePath);
+            File.WriteAllText(file, "<p>[content]</p>");
+            using (File.OpenRead(file))
+                Assert.Equal("<p>[content]</p>", repo.GetByAlias(alias).Content);
+
+            var skin = repo.GetAll(true).Single(x => x.Alias == alias);
+            repo.Save(skin);
+            Assert.Equal(alias, skin.Alias);
+            Assert.True(File.Exists(file));
+            repo.Remove(alias);
         }
 
         [Fact]

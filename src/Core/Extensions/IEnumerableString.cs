@@ -9,14 +9,14 @@ namespace NewsletterStudio.Core.Extensions
     {
 
         /// <summary>
-        /// Quotes each value for SQL, doubling ' and @, so "O'Neil" becomes 'O''Neil'.
+        /// Quotes each value for SQL, doubling ', so "O'Neil" becomes 'O''Neil'.
         /// </summary>
         public static string ToSQLCommaList(this IList<string> list)
         {
             string[] array = list.ToArray();
             for (int i = 0; i < array.Length; i++)
             {
-                array[i] = "'" + array[i].Replace("'", "''").Replace("@", "@@") + "'";
+                array[i] = "'" + array[i].Replace("'", "''") + "'";
             }
             return string.Join(",", array);
         }

@@ -53,7 +53,7 @@ namespace NewsletterStudio.Core.ViewModels
     }
 
     /// <summary>
-    /// Dashboard data. Drafts and Sent start as empty lists.
+    /// Dashboard data. Drafts, Sent and InProgress start as empty lists.
     /// </summary>
     public class DashboardNewsletterMainViewModel
     {
@@ -61,6 +61,7 @@ namespace NewsletterStudio.Core.ViewModels
         {
             Drafts = new List<DashboardDraftNewsletterViewModel>();
             Sent = new List<DashboardSentNewsletterViewModel>();
+            InProgress = new List<DashboardInProgressNewsletterViewModel>();
         }
 
         [JsonProperty("headline")]

@@ -144,11 +144,11 @@ namespace NewsletterStudio.Infrastucture.Data
         }
 
         /// <summary>
-        /// Counts every matching tracking row, not distinct emails. Both date bounds are inclusive.
+        /// Counts distinct emails among the matching tracking rows. Both date bounds are inclusive.
         /// </summary>
         public virtual int CountUniqueBy(int newsletterId, int trackingType, DateTime startCompare, DateTime endCompare)
         {
-            var sql = new Sql("SELECT Count(Email) FROM ns_TrackingItems WHERE NewsletterId = @0 " +
+            var sql = new Sql("SELECT Count(DISTINCT Email) FROM ns_TrackingItems WHERE NewsletterId = @0 " +
                                "AND TrackingType = @1 " +
                                "AND CreatedDate >= @2 " +
                                "AND CreatedDate <= @3",

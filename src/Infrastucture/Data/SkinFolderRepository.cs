@@ -29,8 +29,7 @@ namespace NewsletterStudio.Infrastucture.Data
         public virtual IList<Skin> GetAll(bool includeContent)
         {
             var result = new List<Skin>();
-            // Contains matches ".html" anywhere in the path, not only at the end.
-            var files = System.IO.Directory.GetFiles(SkinsStoragePath).Where(x => x.Contains(".html"));
+            var files = System.IO.Directory.GetFiles(SkinsStoragePath).Where(x => x.EndsWith(".html"));
 
             foreach (var file in files)
             {
@@ -44,15 +43,14 @@ namespace NewsletterStudio.Infrastucture.Data
 
         public virtual bool Save(Skin obj)
         {
-            // A renamed skin gets a new alias, so the file under the old alias is deleted first.
-            // Otherwise two files would be left.
-            if (obj.Alias != ToAlias(obj.Name))
+            // A renamed skin gets a new alias from its name, e.g. "My_skin" gives "My skin", so the
+            // file under the old alias is deleted first. Otherwise two files would be left. A skin
+            // whose name is unchanged keeps its alias, even one with "_" or "-".
+            if (ToAlias(obj.Alias ?? "") != ToAlias(obj.Name))
             {
                 Remove(obj.Alias);
+                obj.Alias = ToAlias(obj.Name);
             }
-
-            // The alias comes from the name, e.g. "My_skin" gives "My skin".
-            obj.Alias = ToAlias(obj.Name);
 
             _fileSystemHelper.WriteToFile(GetSkinFilePath(obj.Alias), obj.Content);
 
@@ -82,9 +80,7 @@ namespace NewsletterStudio.Infrastucture.Data
 
         public virtual Skin GetByAlias(string alias)
         {
-            // Unlike Save and Remove, this path is built with MakePathSafe and has no ".html"
-            // appended, so the alias passed in must include the file name as stored.
-            var path = SkinsStoragePath + alias.MakePathSafe();
+            var path = GetSkinFilePath(alias);
             var fileInfo = new FileInfo(path);
             var content = _fileSystemHelper.ReadFileToString(path).Content;
 

@@ -18,7 +18,7 @@ namespace NewsletterStudio.Infrastucture.Helpers
         {
             // FileMode.Open throws if the file is missing; an exception while reading leaves the
             // stream unclosed.
-            FileStream fileStream = new FileStream(fullPath, FileMode.Open);
+            FileStream fileStream = new FileStream(fullPath, FileMode.Open, FileAccess.Read);
             var encoding = fileStream.GetTextEncoding();
 
             StreamReader sr = new StreamReader(fileStream, encoding);

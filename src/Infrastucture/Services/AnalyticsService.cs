@@ -148,8 +148,8 @@ namespace NewsletterStudio.Infrastucture.Services
         }
 
         /// <summary>
-        /// Each click's rate is its count divided by totalOpens, as a percent with two decimals.
-        /// With totalOpens zero the division throws and nothing is caught here.
+        /// Each click's rate is its count divided by totalOpens, as a percent with two decimals,
+        /// or 0 when totalOpens is zero.
         /// </summary>
         public IList<ClickSummeryViewModel> GetClickSummery(int newsletterId, int totalOpens)
         {
@@ -157,7 +157,7 @@ namespace NewsletterStudio.Infrastucture.Services
 
             foreach (var click in clicks)
             {
-                decimal rate = DivideInts(click.ClickCount, totalOpens);
+                decimal rate = totalOpens == 0 ? 0 : DivideInts(click.ClickCount, totalOpens);
                 click.ClickRate = string.Format("{0}", Math.Round(rate * 100, 2));
             }
 

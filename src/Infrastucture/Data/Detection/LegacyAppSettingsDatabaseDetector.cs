@@ -41,10 +41,9 @@ namespace NewsletterStudio.Infrastucture.Data.Detection
             // matter.
             if (builder.ContainsKey("datalayer") && builder["datalayer"].ToString().ToLower() == "mysql")
             {
-                // Cuts the string at the first "datalayer", found without regard to case, so the
-                // driver gets only its own settings. This position comes from the raw string but
-                // is applied to the builder's rebuilt text, so the two must have the same layout.
-                return new MySqlDatabaseType() { ConnectionString = builder.ConnectionString.Substring(0, ConnectionString.IndexOf("datalayer", StringComparison.InvariantCultureIgnoreCase)) };
+                // Cuts the builder's rebuilt text at its first "datalayer", found without regard to
+                // case, so the driver gets only its own settings.
+                return new MySqlDatabaseType() { ConnectionString = builder.ConnectionString.Substring(0, builder.ConnectionString.IndexOf("datalayer", StringComparison.InvariantCultureIgnoreCase)) };
             }
 #pragma warning disable 612,618
             if(builder.ContainsKey("datalayer") && builder["datalayer"].ToString().ToLower() == "SQLCE4Umbraco.SqlCEHelper,SQLCE4Umbraco".ToLower())
