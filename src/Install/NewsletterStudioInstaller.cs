@@ -33,6 +33,7 @@ namespace NewsletterStudio.Install
                 new Upgrade_To_1_3_2(),
                 new Upgrade_To_1_3_4(),
                 new Upgrade_To_1_3_5(),
+                new Upgrade_To_2(),
                 new Upgrade_To_2_1_6(),
                 new ConfigurationDefaults(),
                 new TrackInstallationToOriginServer()

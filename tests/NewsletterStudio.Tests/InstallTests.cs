@@ -52,6 +52,7 @@ namespace NewsletterStudio.Tests
                 var dataType = XDocument.Load(Site + "App_Data/datatypes.xml").Root.Elements("dataType")
                     .Single(d => (string)d.Attribute("name") == "Richtext Editor Newsletter Studio");
                 Assert.Equal((string)dataType.Attribute("id"), (string)config.Attribute("tinyMCEDataTypeId"));
+                Assert.Equal("Ntext", (string)dataType.Attribute("dbType"));
                 var tinyMce = File.ReadAllText(Site + "config/tinyMceConfig.config");
                 Assert.Contains("<umbracoAlias>newsletterstudiotemplate</umbracoAlias>", tinyMce);
                 Assert.Contains("<plugin loadOnFrontend=\"true\">newsletterstudio</plugin>", tinyMce);
@@ -73,13 +74,32 @@ namespace NewsletterStudio.Tests
                 Assert.Equal(new[] { "Default" }, Rows("SELECT Name FROM ns_Subscriptions"));
                 config = XDocument.Load(Site + "config/newsletterStudio.config").Root;
                 Assert.Equal(new[] { "PreMailer" }, config.Element("renderTasks").Elements("add").Select(e => (string)e.Attribute("name")));
-                Assert.Equal("", (string)config.Attribute("lastInstalledVersion"));
+                Assert.Equal("2.1.6", (string)config.Attribute("lastInstalledVersion"));
                 Assert.DoesNotContain("Richtext Editor Newsletter Studio", File.ReadAllText(Site + "App_Data/datatypes.xml"));
+
+                // Installed again over a config that records 1.9.0: the 2.0.0 step adds its column, the older steps
+                // do not run again.
+                Rows("ALTER TABLE ns_EmailTrackingItems DROP COLUMN CustomData");
+                config.SetAttributeValue("lastInstalledVersion", "1.9.0");
+                config.Document.Save(Site + "config/newsletterStudio.config");
+                var packages = XDocument.Load(Site + "App_Data/packages.xml");
+                packages.Root.Elements("package").Remove();
+                packages.Save(Site + "App_Data/packages.xml");
+                File.Delete(Site + "App_Data/Logs/log.txt");
+                Assert.Contains("Packages installed now: [\"NewsletterStudio\"]", Run("example/run --no-build"));
+                Assert.DoesNotContain(" Error ", File.ReadAllText(Site + "App_Data/Logs/log.txt"));
+                Assert.Contains("CustomData", Rows("SELECT CONVERT(column_name USING utf8mb4) FROM information_schema.columns WHERE table_schema = DATABASE() AND table_name = 'ns_emailtrackingitems'"));
             }
             finally
             {
                 Run("example/run stop");
             }
+        }
+
+        [Fact]
+        public void Versions_compare_part_by_part()
+        {
+            Assert.True(NewsletterStudio.Install.Actions.Upgrades.VersionHelper.IsCurrentInstallHigherThan("1.10.0"));
         }
 
         private static SiteClient Client()

@@ -15,14 +15,21 @@ namespace NewsletterStudio.Install.Actions
 {
     /// <summary>
     /// Writes the default SMTP server, render tasks and subscription providers, and records the
-    /// installed version. This runs on first install only, or from the 1.3.2 upgrade.
+    /// installed version. The defaults are written on first install only, or from the 1.3.2
+    /// upgrade; an upgrade records the version alone.
     /// </summary>
     public class ConfigurationDefaults : InstallActionBase
     {
         public override void Do()
         {
             if (IsUpgrade)
+            {
+                // An upgrade records just the version, so the next upgrade runs only newer steps.
+                var config = ConfigManager.OpenConfiguration();
+                ConfigManager.GetSection(config).LastInstalledVersion = Helper.GetNewsletterStudioVersionAsString();
+                config.Save();
                 return;
+            }
 
             SetConfigDefaults();
         }
@@ -136,9 +143,8 @@ namespace NewsletterStudio.Install.Actions
 
             //Set either UmbracoProvider
             var version = Infrastucture.GlobalFactory.Current.UmbracoUtilities.CurrentUmbracoVersion();
-            // Each part is tested on its own: 7.1 and 7.5 pick the new provider, but 8.0 fails the
-            // minor test and falls back to the legacy provider.
-            if (version.Major >= 7 && version.Minor >= 1)
+            // 7.1 and later pick the new provider; older versions the legacy one.
+            if (version >= new Version(7, 1))
             {
                 configSection.SubscriptionProviders.Add(new ConfigurationSubscriptionProviderElement
                 {
@@ -156,8 +162,7 @@ namespace NewsletterStudio.Install.Actions
                 
             }
            
-            // Only the string is stored here; the upgrade checks compare the running version
-            // through Helper, not this value.
+            // The upgrade steps compare this version, the one a later upgrade starts from.
             configSection.LastInstalledVersion = Helper.GetNewsletterStudioVersionAsString();
             config.Save();
         }

@@ -11,7 +11,7 @@ namespace NewsletterStudio.Install.Actions.Upgrades
     {
         public override void Do()
         {
-            if (IsUpgrade && VersionHelper.IsCurrentInstallHigherThan("1.3.3"))
+            if (IsUpgrade && VersionHelper.IsLastInstallLowerThan("1.3.4"))
             {
                 // Either ALTER may fail, for example when it would convert existing NULLs to NOT
                 // NULL; the error is logged and the upgrade goes on.

@@ -9,9 +9,7 @@ namespace NewsletterStudio.Install.Actions.Upgrades
     {
         public override void Do()
         {
-            // Because the test is "higher than" 1.3.5, this runs for installs above 1.3.5, not at
-            // 1.3.5 itself.
-            if (IsUpgrade && VersionHelper.IsCurrentInstallHigherThan("1.3.5"))
+            if (IsUpgrade && VersionHelper.IsLastInstallLowerThan("1.3.5"))
             {
                 AddDatabaseIndexesForEmail();
             }
@@ -23,19 +21,19 @@ namespace NewsletterStudio.Install.Actions.Upgrades
 
         public void AddDatabaseIndexesForEmail()
         {
-            // Only runs on SQL Server, because DATALENGTH and the ALTER syntax are specific to it.
+            // Only runs on SQL Server, because LEN and the ALTER syntax are specific to it.
             if (DataLayerUntils.DetectServerType() == ServerType.SqlServer)
             {
-                // DATALENGTH counts bytes, and nvarchar uses 2 bytes per character, so this
-                // deletes addresses of 50 or more characters, not 100. The delete must come before
+                // LEN counts characters, so this deletes only the addresses of more than 100
+                // characters, which the narrowed column cannot hold. The delete must come before
                 // the ALTER, or narrowing the column fails on longer values.
-                umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("DELETE FROM [ns_TrackingItems] WHERE DATALENGTH(Email) > 99");
+                umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("DELETE FROM [ns_TrackingItems] WHERE LEN(Email) > 100");
                 umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("ALTER TABLE ns_TrackingItems ALTER COLUMN Email nvarchar(100) NOT NULL");
 
-                umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("DELETE FROM ns_EmailTrackingItems WHERE DATALENGTH(Email) > 99");
+                umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("DELETE FROM ns_EmailTrackingItems WHERE LEN(Email) > 100");
                 umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("ALTER TABLE ns_EmailTrackingItems ALTER COLUMN Email nvarchar(100) NOT NULL");
 
-                umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("DELETE FROM [ns_Subscribers] WHERE DATALENGTH(Email) > 99");
+                umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("DELETE FROM [ns_Subscribers] WHERE LEN(Email) > 100");
                 umbraco.BusinessLogic.Application.SqlHelper.ExecuteNonQuery("ALTER TABLE ns_Subscribers ALTER COLUMN Email nvarchar(100) NOT NULL");
 
 

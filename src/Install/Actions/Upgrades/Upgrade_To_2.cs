@@ -7,7 +7,7 @@ namespace NewsletterStudio.Install.Actions.Upgrades
     {
         public override void Do()
         {
-            if (IsUpgrade && VersionHelper.IsCurrentInstallHigherThan("2.0.0"))
+            if (IsUpgrade && VersionHelper.IsLastInstallLowerThan("2.0.0"))
             {
                 Database db = DatabaseFactory.GetNewDatabaseInstance();
                 ISqlSyntaxProvider syntax = DatabaseFactory.GetConnectionType().SyntaxProvider;

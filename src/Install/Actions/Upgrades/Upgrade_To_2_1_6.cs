@@ -12,7 +12,7 @@ namespace NewsletterStudio.Install.Actions.Upgrades
     {
         public override void Do()
         {
-            if (IsUpgrade && VersionHelper.IsCurrentInstallHigherThan("2.1.5")) //Adding rendertasks
+            if (IsUpgrade && VersionHelper.IsLastInstallLowerThan("2.1.6")) //Adding rendertasks
             {
                 // Reads the live config section to check for the task, then opens a separate copy
                 // to write to, so the check and the save use different objects.
