@@ -22,9 +22,8 @@ namespace NewsletterStudio.Bootstrapping
         {
             // Picks which save event to hook, since the user API differs by version.
             Version version = GlobalFactory.Current.UmbracoUtilities.CurrentUmbracoVersion();
-            // Minor is tested on its own, so a version such as 8.0 fails this test and takes the
-            // pre-7.1 hook.
-            if (version.Major >= 7 && version.Minor >= 1)
+            // 7.1 and later take the new hook; older versions the pre-7.1 one.
+            if (version >= new Version(7, 1))
             {
                 this.HookUp71Plus();
             }

@@ -24,9 +24,8 @@ namespace NewsletterStudio.Install.Actions
             {
                 Log.Add(LogTypes.Debug, new User(0), 0, "Newsletter Studio: AddStyleSheetProperties: Is first install");
                 var version = Infrastucture.GlobalFactory.Current.UmbracoUtilities.CurrentUmbracoVersion();
-                // Each part is tested on its own, so a version such as 7.3.0 fails on the minor
-                // part and 8.0.0 passes; this is not a single "at most 7.2.8" comparison.
-                if (version.Major >= 7 && version.Minor <= 2 && version.Build <= 8)
+                // Only on versions 7.0.0 to 7.2.8.
+                if (version.Major >= 7 && version <= new Version(7, 2, 8))
                 {
                     Log.Add(LogTypes.Debug, new User(0), 0, "Newsletter Studio: AddStyleSheetProperties: Is version below 7.2.8");
                     var umbracoStyleSheet = StyleSheet.GetByName("newsletterstudio");
@@ -50,9 +49,12 @@ namespace NewsletterStudio.Install.Actions
                         umbracoStyleSheet = StyleSheet.GetByName("newsletterstudio");
                     }
 
+                    // Without a file named newsletterstudio.css there is no stylesheet to add to.
+                    if (umbracoStyleSheet == null)
+                        return;
+
                     // The four properties are added on every run that reaches this point, so
-                    // running it twice adds them twice. If no file named newsletterstudio.css was
-                    // found, the stylesheet here is still null.
+                    // running it twice adds them twice.
                     var createProp1 = umbracoStyleSheet.AddProperty("MyProp1", new User(0));
                     createProp1.Text = "Normal";
                     createProp1.Alias = "p";
@@ -82,9 +84,8 @@ namespace NewsletterStudio.Install.Actions
 
         public override void Undo()
         {
-            // Throws if the stylesheet no longer exists, because the lookup result is used without
-            // a null check.
-            StyleSheet.GetByName("newsletterstudio").delete();
+            // Nothing to delete when no stylesheet record was made (upgrade or newer version).
+            StyleSheet.GetByName("newsletterstudio")?.delete();
         }
     }
 }

@@ -73,7 +73,7 @@ namespace NewsletterStudio.Install.Actions
             // The id of -1 marks a new definition; the saved id is read back from
             // tinyMceDefinition after the save.
             var tinyMceDefinition = new global::Umbraco.Core.Models.DataTypeDefinition(-1, "Umbraco.TinyMCEv3");
-            tinyMceDefinition.DatabaseType = global::Umbraco.Core.Models.DataTypeDatabaseType.Integer;
+            tinyMceDefinition.DatabaseType = global::Umbraco.Core.Models.DataTypeDatabaseType.Ntext;
             tinyMceDefinition.Name = "Richtext Editor Newsletter Studio";
 
             var dataTypeService = global::Umbraco.Core.ApplicationContext.Current.Services.DataTypeService;

@@ -15,7 +15,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
         {
 
             var umbVersion = global::NewsletterStudio.Infrastucture.GlobalFactory.Current.UmbracoUtilities.CurrentUmbracoVersion();
-            if (umbVersion.Major >= 7 && umbVersion.Minor <= 2 && umbVersion.Build <= 8)
+            if (umbVersion.Major >= 7 && umbVersion <= new Version(7, 2, 8) && StyleSheet.GetByName("kalle") == null)
 
             {
                 //Old umbraco , this creates default style in database if missing
@@ -36,6 +36,9 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
                 }
 
             umbraco.cms.businesslogic.web.StyleSheet stylesheet = umbraco.cms.businesslogic.web.StyleSheet.GetByName("kalle");
+
+            if (stylesheet == null)
+                return;
 
             umbraco.cms.businesslogic.web.StylesheetProperty normalProperty = stylesheet.AddProperty("MyProp1", new umbraco.BusinessLogic.User(0));
 
