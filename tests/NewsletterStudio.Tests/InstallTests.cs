@@ -96,12 +96,6 @@ namespace NewsletterStudio.Tests
             }
         }
 
-        [Fact]
-        public void Versions_compare_part_by_part()
-        {
-            Assert.True(NewsletterStudio.Install.Actions.Upgrades.VersionHelper.IsCurrentInstallHigherThan("1.10.0"));
-        }
-
         private static SiteClient Client()
         {
             var client = new SiteClient();

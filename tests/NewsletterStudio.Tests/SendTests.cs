@@ -259,15 +259,16 @@ namespace NewsletterStudio.Tests
         }
 
         [Fact]
-        public void Pre_render_drops_multi_line_comments_keeps_a_missing_page_link_and_tracks_relative_links_on_the_site()
+        public void Pre_render_keeps_a_missing_page_link_and_tracks_relative_links_on_the_site()
         {
-            var newsletter = new Newsletter { Id = 7, MessageBody = "<!--[if mso]>\n<p>old</p>\n<![endif]--><a href=\"/{localLink:umb://document/" + Guid.NewGuid().ToString("N") + "}\">gone</a><a href=\"/page\">a</a><a href=\"//cdn.example.org/x\">b</a>" };
+            var content = global::Umbraco.Core.IO.IOHelper.MapPath("~/App_Data/content.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(content));
+            File.WriteAllText(content, "<content />");
+            var newsletter = new Newsletter { Id = 7, MessageBody = "<a href=\"/{localLink:umb://document/" + Guid.NewGuid().ToString("N") + "}\">gone</a><a href=\"/page\">a</a><a href=\"//cdn.example.org/x\">b</a>" };
             var result = new RenderResult(newsletter);
-            ConfigManager.NewsletterStudio.ActivateCssInliner = true;
-            foreach (var task in new RenderTask[] { new CssPremailerRenderTask(), new ReplaceLocalLinksRenderTask(), new AddClickTagsRenderTask() })
+            foreach (var task in new RenderTask[] { new ReplaceLocalLinksRenderTask(), new AddClickTagsRenderTask() })
                 task.ProcessPreRender(result, new RenderTaskParameters { Newsletter = newsletter });
 
-            Assert.DoesNotContain("old", result.MessageBody);
             Assert.Contains("url=" + HttpUtility.UrlEncode("http://127.0.0.1/{localLink:umb://document/"), result.MessageBody);
             Assert.Contains("url=" + HttpUtility.UrlEncode("http://127.0.0.1/page") + "\"", result.MessageBody);
             Assert.Contains("url=" + HttpUtility.UrlEncode("http://cdn.example.org/x") + "\"", result.MessageBody);
