@@ -16,8 +16,8 @@ namespace NewsletterStudio.Install.Actions
     public class TrackInstallationToOriginServer : InstallActionBase
     {
         /// <summary>
-        /// Reports an upgrade or a new install to the tracking service. This must run before the
-        /// tables are created, or every install reads as an upgrade.
+        /// Reports an upgrade or a new install to the tracking service. IsUpgrade keeps the answer
+        /// it gave before the tables were created, so a first install still reads as one here.
         /// </summary>
         public override void Do()
         {
