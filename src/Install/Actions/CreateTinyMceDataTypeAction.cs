@@ -90,7 +90,7 @@ namespace NewsletterStudio.Install.Actions
                     Value = true
                 }
             };
-            var d = preValueEditors.ToDictionary(x => x.Key, x => (object) x.Value);
+            var d = preValueEditors.ToDictionary(x => x.Key, x => x.Value);
 
             var emptyCollection = new global::Umbraco.Core.Models.PreValueCollection(new global::Umbraco.Core.Models.PreValue[] {   });
             var editors = new global::Umbraco.Web.PropertyEditors.RichTextPropertyEditor();
