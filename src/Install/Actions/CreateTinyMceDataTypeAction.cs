@@ -90,14 +90,14 @@ namespace NewsletterStudio.Install.Actions
                     Value = true
                 }
             };
-            var d = preValueEditors.ToDictionary(x => x.Key, x => x.Value);
+            var editorValues = preValueEditors.ToDictionary(x => x.Key, x => x.Value);
 
             var emptyCollection = new global::Umbraco.Core.Models.PreValueCollection(new global::Umbraco.Core.Models.PreValue[] {   });
-            var editors = new global::Umbraco.Web.PropertyEditors.RichTextPropertyEditor();
+            var richTextEditor = new global::Umbraco.Web.PropertyEditors.RichTextPropertyEditor();
             // Converts the editor-form values into stored prevalues for a new data type, so the
             // existing collection passed in is empty.
-            var dataTypeDefinitionXml = editors.PreValueEditor.ConvertEditorToDb(d, emptyCollection);
-            dataTypeService.SaveDataTypeAndPreValues(tinyMceDefinition, dataTypeDefinitionXml);
+            var preValues = richTextEditor.PreValueEditor.ConvertEditorToDb(editorValues, emptyCollection);
+            dataTypeService.SaveDataTypeAndPreValues(tinyMceDefinition, preValues);
 
             var config = ConfigManager.OpenConfiguration();
             var configSection = ConfigManager.GetSection(config);
