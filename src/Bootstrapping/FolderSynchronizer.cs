@@ -75,9 +75,9 @@ namespace NewsletterStudio.Bootstrapping
             }
         }
 
-        private string MapPath(string str)
+        private string MapPath(string path)
         {
-            return IOHelper.MapPath(str);
+            return IOHelper.MapPath(path);
         }
     }
 }
