@@ -102,11 +102,10 @@ namespace umbraco
             var user = BusinessLogic.User.GetCurrent();
             var file = Umbraco.Core.IO.IOHelper.MapPath("~/umbraco/config/lang/" + (user == null ? "en" : user.Language) + ".xml");
             if (!File.Exists(file)) file = Umbraco.Core.IO.IOHelper.MapPath("~/umbraco/config/lang/en.xml");
-            var text = File.Exists(file)
+            return File.Exists(file)
                 ? XDocument.Load(file).Root.Elements("area").Where(a => (string)a.Attribute("alias") == area)
                     .Elements("key").Where(k => (string)k.Attribute("alias") == key).Select(k => k.Value).FirstOrDefault()
                 : null;
-            return text;
         }
     }
 
