@@ -70,7 +70,7 @@ namespace NewsletterStudio.Install.Actions
 
          
             var dtSave = new global::Umbraco.Web.Models.ContentEditing.DataTypeSave();
-            // The id of -1 marks a new definition; the saved id is read back from
+            // The -1 is the parent id (the root); the saved id is read back from
             // tinyMceDefinition after the save.
             var tinyMceDefinition = new global::Umbraco.Core.Models.DataTypeDefinition(-1, "Umbraco.TinyMCEv3");
             tinyMceDefinition.DatabaseType = global::Umbraco.Core.Models.DataTypeDatabaseType.Ntext;
