@@ -282,7 +282,7 @@ namespace NewsletterStudio.Services
 
                     // Sending is finished once no items remain in status 0; an empty batch from
                     // DequeueForSendout alone does not end the loop.
-                    isSent = trackingItemRepo.CountBy(0, this.NewsletterId) == 0;
+                    isSent = trackingItemRepo.CountBy((int)EmailTrackingItemStatus.NotSent, this.NewsletterId) == 0;
                     if (isSent)
                     {
                         ShouldStop = true;

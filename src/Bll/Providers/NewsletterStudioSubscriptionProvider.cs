@@ -85,7 +85,7 @@ namespace NewsletterStudio.Bll.Providers
         }
 
         /// <summary>
-        /// Status 3 is written to every subscription that shares the e-mail; true if at least one
+        /// Unsubscribed is written to every subscription that shares the e-mail; true if at least one
         /// save reported affected rows.
         /// </summary>
         public override bool Unsubscribe(string email)
@@ -93,7 +93,7 @@ namespace NewsletterStudio.Bll.Providers
             int unsubscribed = 0;
             foreach (Subscriber subscriber in _subscriberRepository.GetSubscribersByEmail(email))
             {
-                subscriber.Status = 3;
+                subscriber.Status = SubscriberStatus.Unsubscribed;
                 if (_subscriberRepository.Save(subscriber) > 0)
                 {
                     unsubscribed++;
@@ -113,7 +113,7 @@ namespace NewsletterStudio.Bll.Providers
                 // throws.
                 if (subscriber.SubscriptionId == Convert.ToInt32(listItemId))
                 {
-                    subscriber.Status = 3;
+                    subscriber.Status = SubscriberStatus.Unsubscribed;
                     if (_subscriberRepository.Save(subscriber) > 0)
                     {
                         unsubscribed++;

@@ -33,7 +33,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages.Tracking
 
         private void TrackMailOpened()
         {
-            if (_trackingItemRepository.CountBy(_newsletterId, _email, 2, 5) == 0) //no open count recorded
+            if (_trackingItemRepository.CountBy(_newsletterId, _email, (int)TrackingType.Open, 5) == 0) //no open count recorded
             {
                 //Only register view for valid emails
                 if (!Common.IsValidEmail(_email))
@@ -41,7 +41,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages.Tracking
                     return;
                 }
                 var item = new TrackingItem();
-                item.TrackingType = 2; //open
+                item.TrackingType = (int)TrackingType.Open;
                 item.CreatedDate = DateTime.Now;
                 item.Email = _email;
                 item.NewsletterId = _newsletterId;
