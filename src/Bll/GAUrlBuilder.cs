@@ -31,13 +31,11 @@ namespace NewsletterStudio.Bll
                 throw new ArgumentException("Source, Medium and Name are requried");
             }
 
-            // Despite its name, this is true when the URL has no query string, which selects "?"
-            // below.
-            bool hasQueryStringAlready = !url.Contains("?");
+            bool hasNoQueryString = !url.Contains("?");
 
             var sb = new System.Text.StringBuilder();
             sb.Append(url);
-            sb.Append(EncodeLine((hasQueryStringAlready ? "?" : "&") + "utm_source", this.Source));
+            sb.Append(EncodeLine((hasNoQueryString ? "?" : "&") + "utm_source", this.Source));
             sb.Append(EncodeLine("&utm_medium", this.Medium));
             if (!String.IsNullOrEmpty(this.Term)) sb.Append(EncodeLine("&utm_term", this.Term));
             if (!String.IsNullOrEmpty(this.Content)) sb.Append(EncodeLine("&utm_content", this.Content));
