@@ -104,7 +104,7 @@ namespace NewsletterStudio.Infrastucture.Tracking
         private TrackingObject GetDefaultTrackingObject()
         {
             var httpContext = HttpContext.Current;
-            TrackingObject t = new TrackingObject
+            return new TrackingObject
             {
                 HostIp = GetServerIPAddress(),
                 HostName = GetDomain(),
@@ -117,15 +117,13 @@ namespace NewsletterStudio.Infrastucture.Tracking
                 DatabaseType = DatabaseDetector.DetectServerType().Type.ToString(),
                 UsesBounceHandling = UsesBounceHandling(),
             };
-            return t;
         }
 
         private string UsesBounceHandling()
         {
             try
             {
-                var x = ConfigManager.NewsletterStudio.BounceManagement.Enabled;
-                return x.ToString();
+                return ConfigManager.NewsletterStudio.BounceManagement.Enabled.ToString();
             }
             catch (Exception)
             {
