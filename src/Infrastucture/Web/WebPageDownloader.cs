@@ -31,8 +31,8 @@ namespace NewsletterStudio.Infrastucture.Web
                 // If not the charset may be defined in the html content.
                 if (parser.HasCharset() && parser.GetCharset() != charset)
                 {
-                    var e2 = Encoding.GetEncoding(parser.GetCharset());
-                    using (StreamReader loResponseStream = new StreamReader(((HttpWebResponse)WebRequest.Create(url).GetResponse()).GetResponseStream(), e2))
+                    var htmlEncoding = Encoding.GetEncoding(parser.GetCharset());
+                    using (StreamReader loResponseStream = new StreamReader(((HttpWebResponse)WebRequest.Create(url).GetResponse()).GetResponseStream(), htmlEncoding))
                     {
                         responseData = loResponseStream.ReadToEnd();
                         loResponseStream.Close();

@@ -40,13 +40,13 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
             if (Request.QueryString["nid"] != null && Request.QueryString["e"] != null)
             {
                 Newsletter newsletter;
-                var reciverEmailCryptMd5 = Request.QueryString["e"].ToString();
+                var compressedReciverEmail = Request.QueryString["e"].ToString();
                 var id = Convert.ToInt32(GlobalFactory.Current.Compressor.Decompress(Request.QueryString["nid"]));
 
                 var reciverEmail = string.Empty;
                 try
                 {
-                    reciverEmail = GlobalFactory.Current.Compressor.Decompress(reciverEmailCryptMd5);
+                    reciverEmail = GlobalFactory.Current.Compressor.Decompress(compressedReciverEmail);
                 }
                 catch (Exception)
                 {
