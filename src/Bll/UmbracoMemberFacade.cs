@@ -18,7 +18,7 @@ namespace NewsletterStudio.Bll
         {
             foreach (string role in Roles.GetAllRoles())
             {
-                if (umbraco.cms.businesslogic.member.MemberGroup.GetByName(role).Id == memberGroupId)
+                if (MemberGroup.GetByName(role).Id == memberGroupId)
                 {
                     return role;
                 }
