@@ -83,12 +83,12 @@ namespace NewsletterStudio.Services.Mail
 
             // Skips the "+OK" status line that comes before the listing.
             _strReader.ReadLine();
-            bool continueLoop = false;
-            while (!continueLoop)
+            bool endOfReply = false;
+            while (!endOfReply)
             {
                 var line = _strReader.ReadLine();
                 if (line == ".") {
-                    continueLoop = true;
+                    endOfReply = true;
                 }
                 else if(!string.IsNullOrEmpty(line))
                 {
@@ -119,13 +119,13 @@ namespace NewsletterStudio.Services.Mail
             // The multi-line reply ends with a lone "."; the "+OK" status line stays in the body
             // handed to ProcessRawBody.
             SendToClient("RETR " + id);
-            bool continueLoop = false;
-            while (!continueLoop)
+            bool endOfReply = false;
+            while (!endOfReply)
             {
                 var line = _strReader.ReadLine();
                 if (line == ".")
                 {
-                    continueLoop = true;
+                    endOfReply = true;
                 }
                 else
                 {
