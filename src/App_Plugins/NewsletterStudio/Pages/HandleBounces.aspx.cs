@@ -1,6 +1,7 @@
 using NewsletterStudio.Bll;
 using NewsletterStudio.Bll.Configuration;
 using NewsletterStudio.Core.Interfaces.Data;
+using NewsletterStudio.Core.Model;
 using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Services.Mail;
 using System;
@@ -68,7 +69,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
                 if (committList.Any())
                 {
                     Log.Add((LogTypes)Enum.Parse(typeof(LogTypes), "Debug"), 0, "Newsletter: Commiting error list of " + committList.Count + " hard bounces.");
-                    _emailTrackingItemRepository.SetStatus(committList, "BounceHandler: Hard Bounce", 2);
+                    _emailTrackingItemRepository.SetStatus(committList, "BounceHandler: Hard Bounce", (int)EmailTrackingStatus.Error);
                     _subscriberRepository.SetAsBounced(committList);
                     Log.Add((LogTypes)Enum.Parse(typeof(LogTypes), "Debug"), 0, "Newsletter: Done committing changes.");
                 }

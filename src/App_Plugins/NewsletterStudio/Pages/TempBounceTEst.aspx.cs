@@ -1,4 +1,5 @@
 using NewsletterStudio.Bll;
+using NewsletterStudio.Core.Model;
 using NewsletterStudio.Infrastucture;
 using System;
 using System.Collections.Generic;
@@ -95,7 +96,7 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
 
             List<string> email = new List<string>(new string[] { "bounce1@mail.example", "bounce2@mail.example", "bounce3@mail.example" });
             GlobalFactory.Current.SubscriberRepository.SetAsBounced(email);
-            GlobalFactory.Current.EmailTrackingItemRepository.SetStatus(email, "Kaos error", 2);
+            GlobalFactory.Current.EmailTrackingItemRepository.SetStatus(email, "Kaos error", (int)EmailTrackingStatus.Error);
         }
 
 
