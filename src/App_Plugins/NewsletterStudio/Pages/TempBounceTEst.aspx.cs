@@ -23,17 +23,17 @@ namespace NewsletterStudio.App_Plugins.NewsletterStudio.Pages
                 foreach (Umbraco.Core.Models.Stylesheet item in Umbraco.Web.UmbracoContext.Current.Application.Services.FileService.GetStylesheets())
                 {
 
-                    if (((Umbraco.Core.Models.File)item).Name == "kalle.css")
+                    if (item.Name == "kalle.css")
 
                     {
 
-                        umbraco.cms.businesslogic.web.StyleSheet oldSs = umbraco.cms.businesslogic.web.StyleSheet.MakeNew(new umbraco.BusinessLogic.User(0), ((Umbraco.Core.Models.File)item).Name.Replace(".css", string.Empty), ((Umbraco.Core.Models.File)item).Path, ((Umbraco.Core.Models.File)item).Content);
+                        umbraco.cms.businesslogic.web.StyleSheet oldSs = umbraco.cms.businesslogic.web.StyleSheet.MakeNew(new umbraco.BusinessLogic.User(0), item.Name.Replace(".css", string.Empty), item.Path, item.Content);
 
-                        ((Umbraco.Core.Models.EntityBase.Entity)item).Id = ((umbraco.cms.businesslogic.CMSNode)oldSs).Id;
+                        item.Id = oldSs.Id;
 
                     }
 
-                    Response.Write("<br/>" + ((Umbraco.Core.Models.File)item).Name +", id: " + ((Umbraco.Core.Models.EntityBase.Entity)item).Id);
+                    Response.Write("<br/>" + item.Name +", id: " + item.Id);
                 }
 
             umbraco.cms.businesslogic.web.StyleSheet stylesheet = umbraco.cms.businesslogic.web.StyleSheet.GetByName("kalle");
