@@ -186,7 +186,7 @@ namespace NewsletterStudio.Services.Mail
 
         /// <summary>
         /// QUIT makes the server apply the DELE marks; the connector cannot be reused afterwards
-        /// because the message list is cleared.
+        /// because the message list is set to null.
         /// </summary>
         public void CommitAndQuit()
         {

@@ -33,8 +33,8 @@ namespace NewsletterStudio.Services.Mail
             var pattern = "Subject: (.+)";
             Subject = Regex.Match(rawBody, pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled).Groups[1].Value;
 
-            // The address the bounce was delivered to; later steps drop it so it is never taken as
-            // the failed recipient.
+            // The address the bounce was delivered to; the To fallbacks below skip it so it is not
+            // taken as the failed recipient.
             pattern = "Envelope-to(.*?) <?(\\b[A-Z0-9._%+-]+@[A-Z0-9.-]+\\.[A-Z]{2,4}\\b)>?";
             var bounceMailBox = Regex.Match(rawBody, pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled).Groups[2].Value;
 
