@@ -83,12 +83,12 @@ namespace NewsletterStudio.Services.Mail
 
             // Skips the "+OK" status line that comes before the listing.
             _strReader.ReadLine();
-            bool continueLoop = false;
-            while (!continueLoop)
+            bool endOfReply = false;
+            while (!endOfReply)
             {
                 var line = _strReader.ReadLine();
                 if (line == ".") {
-                    continueLoop = true;
+                    endOfReply = true;
                 }
                 else if(!string.IsNullOrEmpty(line))
                 {
@@ -119,13 +119,13 @@ namespace NewsletterStudio.Services.Mail
             // The multi-line reply ends with a lone "."; the "+OK" status line stays in the body
             // handed to ProcessRawBody.
             SendToClient("RETR " + id);
-            bool continueLoop = false;
-            while (!continueLoop)
+            bool endOfReply = false;
+            while (!endOfReply)
             {
                 var line = _strReader.ReadLine();
                 if (line == ".")
                 {
-                    continueLoop = true;
+                    endOfReply = true;
                 }
                 else
                 {
@@ -186,7 +186,7 @@ namespace NewsletterStudio.Services.Mail
 
         /// <summary>
         /// QUIT makes the server apply the DELE marks; the connector cannot be reused afterwards
-        /// because the message list is cleared.
+        /// because the message list is set to null.
         /// </summary>
         public void CommitAndQuit()
         {
