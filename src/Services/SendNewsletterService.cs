@@ -258,11 +258,11 @@ namespace NewsletterStudio.Services
                         catch (Exception ex)
                         {
                             // A failed send is recorded on the item and, for built-in subscribers,
-                            // on the subscriber too; the loop then moves on, so one bad address
+                            // marks the subscriber as bounced; the loop then moves on, so one bad address
                             // never stops the sendout.
                             emailTrackingItem.Error = ex.Message + "<br/>" + (ex.InnerException != null ? ex.InnerException.Message : "") + ex.StackTrace;
                             emailTrackingItem.Status = (int)TrackingItemStatus.Error;
-                            SetSubscriberTo(emailTrackingItem, (int)TrackingItemStatus.Error, subscriberRepo);
+                            SetSubscriberTo(emailTrackingItem, SubscriberStatus.Bounced, subscriberRepo);
                             trackingItemRepo.Save(emailTrackingItem);
                         }
 
