@@ -87,7 +87,7 @@ namespace NewsletterStudio.Umbraco
 
                     // Sent newsletters open analytics instead of the editor. The schedule marker
                     // is shown only on items not yet sent.
-                    if(newsletter.Status == (int)NewsletterStatus.Sent)
+                    if(newsletter.Status == NewsletterStatus.Sent)
                     {
                         node.Icon = "icon-pie-chart";
                         node.RoutePath = string.Format("NewsletterStudio/Newsletter/analytics/{0}", newsletter.Id);
@@ -99,7 +99,7 @@ namespace NewsletterStudio.Umbraco
 
                     // The error class is checked on its own, so it can be added along with the
                     // scheduled class.
-                    if(newsletter.Status == (int) NewsletterStatus.ErrorWhileSending)
+                    if(newsletter.Status == NewsletterStatus.ErrorWhileSending)
                     {
                         node.CssClasses.Add("ns-has-error");
                     }

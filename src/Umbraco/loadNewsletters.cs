@@ -131,17 +131,17 @@ namespace NewsletterStudio.Umbraco
                     icon = "email-scheduled.png";
                 }
 
-                if (itm.Status == (int)NewsletterStatus.Sending)
+                if (itm.Status == NewsletterStatus.Sending)
                 {
                     icon = "email-progress.png";
                 }
 
-                if (itm.Status == (int)NewsletterStatus.Sent)
+                if (itm.Status == NewsletterStatus.Sent)
                 {
                     icon = "email_confirm.png";
                 }
 
-                if (itm.Status == (int)NewsletterStatus.ErrorWhileSending)
+                if (itm.Status == NewsletterStatus.ErrorWhileSending)
                 {
                     icon = "email_error.png";
                 }
@@ -152,7 +152,7 @@ namespace NewsletterStudio.Umbraco
 
                 var action = string.Format("javascript:UmbClientMgr.contentFrame('/umbraco/NewsletterStudio/Pages/Newsletter.aspx?id={0}');", itm.Id);
 
-                if (itm.Status == (int)NewsletterStatus.Sent)
+                if (itm.Status == NewsletterStatus.Sent)
                 {
                     action = string.Format("javascript:UmbClientMgr.contentFrame('/umbraco/NewsletterStudio/Pages/NewsletterAnalytics.aspx?id={0}&action=showAnalytics');", itm.Id);
                 }

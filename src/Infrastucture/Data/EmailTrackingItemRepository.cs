@@ -73,7 +73,7 @@ namespace NewsletterStudio.Infrastucture.Data
                 return;
             }
             // PetaPoco expands a list argument into one parameter per email for the IN clause.
-            _db.Execute("UPDATE ns_EmailTrackingItems SET " + Syntaxt.GetQuotedName("Status") + " = @0, Error = @1 WHERE email in (@2)", (int)status, errorMessage, listHardBounceEmails);
+            _db.Execute("UPDATE ns_EmailTrackingItems SET " + Syntaxt.GetQuotedName("Status") + " = @0, Error = @1 WHERE email in (@2)", status, errorMessage, listHardBounceEmails);
         }
 
         public virtual IList<EmailTrackingItem> GetBy(int newsletterId, int emailTrackingItemStatus)

@@ -35,32 +35,32 @@ namespace NewsletterStudio.Infrastucture.Data
         /// </summary>
         public virtual int CountDraft()
         {
-            return _db.ExecuteScalar<int>("SELECT COUNT(id) FROM ns_Newsletters WHERE Status != @0", (int)NewsletterStatus.Sent);
+            return _db.ExecuteScalar<int>("SELECT COUNT(id) FROM ns_Newsletters WHERE Status != @0", NewsletterStatus.Sent);
         }
 
         public virtual int CountSent()
         {
-            return _db.ExecuteScalar<int>("SELECT COUNT(id) FROM ns_Newsletters WHERE Status = @0 AND SentDate >= @1", (int)NewsletterStatus.Sent, compareDate);
+            return _db.ExecuteScalar<int>("SELECT COUNT(id) FROM ns_Newsletters WHERE Status = @0 AND SentDate >= @1", NewsletterStatus.Sent, compareDate);
         }
 
         public virtual int CountArchive()
         {
-            return _db.ExecuteScalar<int>("SELECT COUNT(id) FROM ns_Newsletters WHERE Status = @0 AND SentDate < @1", (int)NewsletterStatus.Sent, compareDate);
+            return _db.ExecuteScalar<int>("SELECT COUNT(id) FROM ns_Newsletters WHERE Status = @0 AND SentDate < @1", NewsletterStatus.Sent, compareDate);
         }
 
         public virtual IList<Newsletter> GetDraft()
         {
-            return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE Status != @0", (int)NewsletterStatus.Sent);
+            return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE Status != @0", NewsletterStatus.Sent);
         }
 
         public virtual IList<Newsletter> GetSent()
         {
-            return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE Status = @0 AND SentDate >= @1 ORDER BY SentDate DESC", (int)NewsletterStatus.Sent, compareDate);
+            return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE Status = @0 AND SentDate >= @1 ORDER BY SentDate DESC", NewsletterStatus.Sent, compareDate);
         }
 
         public virtual IList<Newsletter> GetArchived()
         {
-            return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE Status = @0 AND SentDate < @1 ORDER BY SentDate DESC", (int)NewsletterStatus.Sent, compareDate);
+            return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE Status = @0 AND SentDate < @1 ORDER BY SentDate DESC", NewsletterStatus.Sent, compareDate);
             
 		}
 
@@ -68,7 +68,7 @@ namespace NewsletterStudio.Infrastucture.Data
         {
 			// Picks up unsent newsletters that are not already sending, and either have a
 			// scheduled date that has passed or are pausing.
-			return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE SentDate IS NULL AND " + Syntaxt.GetQuotedName("Status") + " != @0 AND (ScheduledSendDate < @1 OR " + Syntaxt.GetQuotedName("Status") + " = @2)", (int)NewsletterStatus.Sending, DateTime.Now, (int)NewsletterStatus.Pausing);
+			return _db.Fetch<Newsletter>("SELECT * FROM ns_Newsletters WHERE SentDate IS NULL AND " + Syntaxt.GetQuotedName("Status") + " != @0 AND (ScheduledSendDate < @1 OR " + Syntaxt.GetQuotedName("Status") + " = @2)", NewsletterStatus.Sending, DateTime.Now, NewsletterStatus.Pausing);
         }
 
         public virtual IList<Newsletter> GetBy(string name)

@@ -133,7 +133,7 @@ namespace NewsletterStudio.Infrastucture.Data
             // return rows 21 to 40.
             var filter = new Sql(string.Format(sql, customSQLFilters), new { NewsletterId = newsletterId, StartRow = page.StartRow, EndRow = page.EndRow, FreeText = "%" + paramValue + "%" });
 
-            var data = _db.Page<AnalyticsDetailsItemViewModel>((int)page.Page, (int)page.PageSize, countQueryFilter, filter);
+            var data = _db.Page<AnalyticsDetailsItemViewModel>(page.Page, page.PageSize, countQueryFilter, filter);
 
             return new AnalyticsDetailsViewModel()
             {

@@ -51,7 +51,7 @@ namespace NewsletterStudio.Infrastucture.Data
             var sql = new Sql("select * from ns_Subscribers")
               .Where("SubscriptionId = @0", mailingListId)
               .Where("ErrorCount < 4 OR ErrorCount is null")
-              .Where("Status != @0", (int)SubscriberStatus.Unsubscribed)
+              .Where("Status != @0", SubscriberStatus.Unsubscribed)
               .OrderBy("id");
 
             return _db.Fetch<Subscriber>(sql);
@@ -84,7 +84,7 @@ namespace NewsletterStudio.Infrastucture.Data
 
             sql.Append("ORDER BY id DESC");
 
-            var result = _db.Page<Subscriber>((int)page.Page, (int)page.PageSize, sql);
+            var result = _db.Page<Subscriber>(page.Page, page.PageSize, sql);
 
             return new PagedResult<Subscriber>()
             {
@@ -124,7 +124,7 @@ namespace NewsletterStudio.Infrastucture.Data
 
             sql.Append("ORDER BY id DESC");
 
-            var result = _db.Page<Subscriber>((int)page.Page, (int)page.PageSize, sql);
+            var result = _db.Page<Subscriber>(page.Page, page.PageSize, sql);
 
             return new PagedResult<Subscriber>()
             {
@@ -223,7 +223,7 @@ namespace NewsletterStudio.Infrastucture.Data
                 return true;
 
             // The column name is quoted through the syntax provider for the target database.
-            int result = _db.Execute("UPDATE ns_Subscribers SET " + Syntaxt.GetQuotedName("Status") + " = @0 WHERE Id IN (@1)", (int)SubscriberStatus.Active, ids);
+            int result = _db.Execute("UPDATE ns_Subscribers SET " + Syntaxt.GetQuotedName("Status") + " = @0 WHERE Id IN (@1)", SubscriberStatus.Active, ids);
 
             return result > 0;
         }
@@ -234,7 +234,7 @@ namespace NewsletterStudio.Infrastucture.Data
             // + 1 is null in SQL.
             var result = _db.Execute("UPDATE ns_Subscribers " +
                       "SET Status = @0, ErrorCount = ErrorCount + 1 WHERE email in (@1)",
-                      (int)SubscriberStatus.Bounced, listHardBounceEmails);
+                      SubscriberStatus.Bounced, listHardBounceEmails);
         }
 
         public virtual void SetAsUnsubscribed(int sendFailuresBeforeUnsubscribingSubscriber)
@@ -243,7 +243,7 @@ namespace NewsletterStudio.Infrastucture.Data
             // ErrorCount of 4 or more change.
             var result = _db.Execute("UPDATE ns_Subscribers " +
                                      "SET Status = @0 WHERE ErrorCount > @1",
-                                     (int)SubscriberStatus.Unsubscribed, sendFailuresBeforeUnsubscribingSubscriber);
+                                     SubscriberStatus.Unsubscribed, sendFailuresBeforeUnsubscribingSubscriber);
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace NewsletterStudio.Infrastucture.Data
             var sql = new Sql("select count(*) from ns_Subscribers")
               .Where("SubscriptionId = @0", mailingListId)
               .Where("ErrorCount < 4 OR ErrorCount is null")
-              .Where("Status != @0", (int)SubscriberStatus.Unsubscribed);
+              .Where("Status != @0", SubscriberStatus.Unsubscribed);
 
             return _db.ExecuteScalar<int>(sql);
         }

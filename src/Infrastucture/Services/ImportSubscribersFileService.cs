@@ -94,7 +94,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 {
                     subscibers.Add(new Subscriber()
                     {
-                        Status = (int)SubscriberStatus.FromImport,
+                        Status = SubscriberStatus.FromImport,
                         SubscriptionId = _mailingListId,
                         SubscribeDate = DateTime.Now,
                         Name = items[0].Replace("\"", "") + " " + items[1].Replace("\"", ""),
@@ -128,7 +128,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 {
                     subscibers.Add(new Subscriber()
                     {
-                        Status = (int)SubscriberStatus.FromImport,
+                        Status = SubscriberStatus.FromImport,
                         SubscriptionId = _mailingListId,
                         SubscribeDate = DateTime.Now,
                         Name = items[0].Trim(),
@@ -158,7 +158,7 @@ namespace NewsletterStudio.Infrastucture.Services
 
                     subscibers.Add(new Subscriber()
                     {
-                        Status = (int)SubscriberStatus.FromImport,
+                        Status = SubscriberStatus.FromImport,
                         SubscriptionId = _mailingListId,
                         SubscribeDate = DateTime.Now,
                         Name = Common.UpperCaseFirstCharInEachWord(trimedLine.Substring(0, trimedLine.IndexOf("@")).Replace(".", " ")),
@@ -190,7 +190,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 {
                     subscibers.Add(new Subscriber()
                     {
-                        Status = (int)SubscriberStatus.FromImport,
+                        Status = SubscriberStatus.FromImport,
                         SubscriptionId = _mailingListId,
                         SubscribeDate = DateTime.Now,
                         Name = Common.UpperCaseFirstCharInEachWord(trimedEmail.Substring(0, trimedEmail.IndexOf("@")).Replace(".", " ")),

@@ -47,8 +47,8 @@ namespace NewsletterStudio.Infrastucture.Services
         /// </summary>
         public IList<Newsletter> GetDraft()
         {
-            return _newsletterRepository.GetByStatus((int)NewsletterStatus.WaitingToSend, (int)NewsletterStatus.SendingError,
-                                   (int)NewsletterStatus.InProgress, (int)NewsletterStatus.Initializing).OrderByDescending(x => x.CreatedDate).ToList();
+            return _newsletterRepository.GetByStatus(NewsletterStatus.WaitingToSend, NewsletterStatus.SendingError,
+                                   NewsletterStatus.InProgress, NewsletterStatus.Initializing).OrderByDescending(x => x.CreatedDate).ToList();
         }
         public IList<Newsletter> GetSent()
         {
@@ -62,7 +62,7 @@ namespace NewsletterStudio.Infrastucture.Services
 
         public IList<Newsletter> GetInProgress()
         {
-            return _newsletterRepository.GetByStatus((int)NewsletterStatus.InProgress);
+            return _newsletterRepository.GetByStatus(NewsletterStatus.InProgress);
         }
 
         public bool Save(NewsletterViewModel vm)

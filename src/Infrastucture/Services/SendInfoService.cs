@@ -50,7 +50,7 @@ namespace NewsletterStudio.Infrastucture.Services
 
             // Sending is reported to TrackingManager each time info is requested for a completed
             // newsletter, not only once.
-            if (vm.Newsletter.Status == (int)NewsletterStatus.Complete)
+            if (vm.Newsletter.Status == NewsletterStatus.Complete)
             {
                 TrackingManager tracking = new TrackingManager();
                 tracking.TrackNewsletterSending(vm.TotalCount);

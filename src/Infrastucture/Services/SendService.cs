@@ -114,7 +114,7 @@ namespace NewsletterStudio.Infrastucture.Services
 
             // these values should always be current on newsletters created from node
             ns.ScheduledSendDate = DateTime.Now;
-            ns.Status = (int)NewsletterStatus.Queued;
+            ns.Status = NewsletterStatus.Queued;
         }
     }
 }

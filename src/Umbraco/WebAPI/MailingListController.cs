@@ -91,7 +91,7 @@ namespace NewsletterStudio.Umbraco.WebAPI
                     // failing the import.
                     if (list.CanAccept(subscriber.Email))
                     {
-                        list.Add(new Subscriber { Email = subscriber.Email, Name = subscriber.Name, Status = (int)SubscriberStatus.UnConfirmed, SubscribeDate = DateTime.Now, SubscriptionId = vm.MailingListId });
+                        list.Add(new Subscriber { Email = subscriber.Email, Name = subscriber.Name, Status = SubscriberStatus.UnConfirmed, SubscribeDate = DateTime.Now, SubscriptionId = vm.MailingListId });
                     }
                 }
                 var service = new SubscriberService(_subscriberRepository);
