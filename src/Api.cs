@@ -78,12 +78,12 @@ namespace NewsletterStudio
             if (subscriberService.EmailExsistsInMailingList(email, mailingListId))
             {
                 var subscriber = repository.GetSubscribersByEmail(email).First(x => x.SubscriptionId == mailingListId);
-                subscriber.Status = 1;
+                subscriber.Status = Core.Model.SubscriberStatus.Active;
                 return repository.Save(subscriber) > 0;
             }
             var newSubscriber = new Core.Model.Subscriber
                              {
-                                 Status = 0,
+                                 Status = Core.Model.SubscriberStatus.Added,
                                  SubscriptionId = mailingListId,
                                  SubscribeDate = DateTime.Now,
                                  Name = name.Trim(),

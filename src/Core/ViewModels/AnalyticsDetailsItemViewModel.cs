@@ -38,12 +38,12 @@ namespace NewsletterStudio.Core.ViewModels
                 if(Clicks > 0)
                     return "openedAndClicked";
 
-                if(TrackStatus == 2)
+                if(TrackStatus == (int)TrackingType.Open)
                     return "opened";
 
-                // Every TrackStatus other than 2 lands here, so the final "unknown" is never
+                // Every TrackStatus other than Open lands here, so the final "unknown" is never
                 // reached.
-                if(TrackStatus != 2)
+                if(TrackStatus != (int)TrackingType.Open)
                     return "didNotOpen";
 
                 return "unknown";

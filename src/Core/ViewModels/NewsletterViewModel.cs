@@ -83,9 +83,9 @@ namespace NewsletterStudio.Core.ViewModels
         public string FolderName {
             get
             {
-                // Status 4 is sorted by the Created date, not SentDate. If it was created within
+                // A completed newsletter is sorted by the Created date, not SentDate. If it was created within
                 // the last 90 days it goes to "sent", otherwise to "archive".
-                if (Status == 4)
+                if (Status == NewsletterStatus.Completed)
                 {
                     if (Created >= compareDate)
                     {

@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json;
+using NewsletterStudio.Core.Model;
 
 namespace NewsletterStudio.Core.ViewModels
 {
@@ -26,8 +27,8 @@ namespace NewsletterStudio.Core.ViewModels
         {
             get
             {
-                // While the status is 1, this reports 0 processed whatever the counts say.
-                if (Newsletter.Status == 1)
+                // While the newsletter is initializing, this reports 0 processed whatever the counts say.
+                if (Newsletter.Status == NewsletterStatus.Initializing)
                     return 0;
                 else
                     return ErrorCount + SentCount;

@@ -21,9 +21,9 @@ namespace NewsletterStudio.Core.ViewModels
             {
                 switch (TrackingType)
                 {
-                    case 1:
+                    case (int)Model.TrackingType.Click:
                         return "Click";
-                    case 2:
+                    case (int)Model.TrackingType.Open:
                         return "Open";
                     // Any other tracking type shows as an empty string rather than throwing.
                     default:

@@ -68,7 +68,7 @@ namespace NewsletterStudio.Infrastucture.Services
         public bool Save(NewsletterViewModel vm)
         {
             Newsletter nl = new Newsletter();
-            // A new newsletter starts empty with status 0, not initialised, and with the
+            // A new newsletter starts empty with Created status, not initialised, and with the
             // configured default sender. Existing ones are reloaded and updated from the view
             // model.
             if (vm.IsNew())
@@ -77,7 +77,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 nl.CreatedDate = DateTime.Now;
                 nl.MessageBody = "";
                 nl.EmailSubject = "";
-                nl.Status = 0;
+                nl.Status = NewsletterStatus.Created;
                 nl.Initialized = false;
                 nl.SenderName =ConfigManager.NewsletterStudio.SenderDefaultName;
                 nl.EmailFrom = ConfigManager.NewsletterStudio.SenderDefaultEmail;
@@ -119,7 +119,7 @@ namespace NewsletterStudio.Infrastucture.Services
             newNl.EmailFrom = ConfigManager.NewsletterStudio.SenderDefaultsForced ? ConfigManager.NewsletterStudio.SenderDefaultEmail : oldNl.EmailFrom;
             newNl.SenderName = ConfigManager.NewsletterStudio.SenderDefaultsForced ? ConfigManager.NewsletterStudio.SenderDefaultName : oldNl.SenderName;
 
-            newNl.Status = 0;
+            newNl.Status = NewsletterStatus.Created;
             newNl.Initialized = false;
             if (newNl.CreatedByUserId == null)
                 newNl.CreatedByUserId = User.GetCurrent().Id;

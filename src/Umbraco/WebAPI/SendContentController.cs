@@ -6,6 +6,7 @@ using System.Net.Http.Formatting;
 using System.Web.Http;
 using NewsletterStudio.Bll;
 using NewsletterStudio.Core.Interfaces.Data;
+using NewsletterStudio.Core.Model;
 using NewsletterStudio.Core.ViewModels;
 using NewsletterStudio.Core.ViewModels.Extensions;
 using NewsletterStudio.Infrastucture;
@@ -53,9 +54,9 @@ namespace NewsletterStudio.Umbraco.WebAPI
             if(newsletter != null) {
                 viewModel.Newsletter = newsletter.ToViewModel(false);
 
-                // Status 4 marks the newsletter as sent; a sent one is never shown as scheduled
+                // Completed status marks the newsletter as sent; a sent one is never shown as scheduled
                 // even if a date remains.
-                if(newsletter.Status == 4) {
+                if(newsletter.Status == NewsletterStatus.Completed) {
                     viewModel.IsSent = true;
                 } else if (viewModel.Newsletter.ScheduledSendDate.HasValue) {
                     viewModel.SelectedAction = "schedule";

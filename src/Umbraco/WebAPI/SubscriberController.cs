@@ -92,7 +92,7 @@ namespace NewsletterStudio.Umbraco.WebAPI
                 x.SubscribeDate = DateTime.Now;
                 // This default is overwritten a few lines down by the status parsed from
                 // StatusName.
-                x.Status = 0;
+                x.Status = SubscriberStatus.Added;
                 isNew = true;
             }
             else
