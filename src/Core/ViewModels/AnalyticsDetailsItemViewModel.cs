@@ -30,7 +30,7 @@ namespace NewsletterStudio.Core.ViewModels
             // were recorded.
             get
             {
-                if(Status == SubscriberStatus.Bounced)
+                if(Status == (int)EmailTrackingStatus.Error)
                     return "faild";
 
                 // A click counts as opened too, so any click wins over the TrackStatus check
