@@ -93,14 +93,14 @@ namespace NewsletterStudio.Umbraco.WebAPI {
             // Each subscriber is saved one by one; if a save throws midway, the list and the
             // subscribers saved so far stay in place.
             foreach (var subscriber in subscribers) {
-                var subscriber2 = new Subscriber {
+                var newSubscriber = new Subscriber {
                     Name = subscriber.Name,
                     Email = subscriber.Email,
                     SubscribeDate = DateTime.Now,
                     Status = SubscriberStatus.FromImport,
                     SubscriptionId = mailingListId
                 };
-                _subscriberRepository.Save(subscriber2);
+                _subscriberRepository.Save(newSubscriber);
             }
 
             return request.CreateResponse(HttpStatusCode.OK, new ExportToMailingListResponse

@@ -32,11 +32,11 @@ namespace NewsletterStudio.Umbraco.WebAPI
 
             var viewModel = new DashboardNewsletterMainViewModel();
 
-            var v = Helper.GetNewsletterStudioVersionAsString();
+            var version = Helper.GetNewsletterStudioVersionAsString();
             viewModel.IsTrialMode = LicenseManager.Current.IsTrial();
 
             // The headline carries the version and a trial tag when the license is in trial mode.
-            viewModel.Headline = viewModel.IsTrialMode ? string.Format("Newsletter Studio v{0} (trial-mode)", v) : string.Format("Newsletter Studio v{0}", v);
+            viewModel.Headline = viewModel.IsTrialMode ? string.Format("Newsletter Studio v{0} (trial-mode)", version) : string.Format("Newsletter Studio v{0}", version);
             viewModel.Drafts = newsletterService.GetDraft().ToDraftViewModelList();
             // Only newsletters sent in the last 14 days are listed, e.g. one sent 15 days ago is
             // left out.

@@ -64,7 +64,7 @@ namespace NewsletterStudio.Umbraco.WebAPI
         [System.Web.Http.HttpPost]
         public HttpResponseMessage Save(HttpRequestMessage request, SubscriberViewModel vm)
         {
-            var x = new Subscriber();
+            var subscriberToSave = new Subscriber();
             var isNew = false;
 
             // An Id of 0 marks a new subscriber; any other value loads the stored record and
@@ -73,10 +73,10 @@ namespace NewsletterStudio.Umbraco.WebAPI
             {
                 // The same address may sit on several lists, so a new entry is rejected only when
                 // it already belongs to this list.
-                var rv = _subscriberRepository.GetSubscribersByEmail(vm.Email);
-                if (rv!= null && rv.Any())
+                var subscribersWithEmail = _subscriberRepository.GetSubscribersByEmail(vm.Email);
+                if (subscribersWithEmail!= null && subscribersWithEmail.Any())
                 {
-                    foreach (var subscriber in rv)
+                    foreach (var subscriber in subscribersWithEmail)
                     {
                         if (subscriber.SubscriptionId == vm.MailingListId)
                         {
@@ -89,28 +89,28 @@ namespace NewsletterStudio.Umbraco.WebAPI
                         }
                     }
                 }
-                x.SubscribeDate = DateTime.Now;
+                subscriberToSave.SubscribeDate = DateTime.Now;
                 // This default is overwritten a few lines down by the status parsed from
                 // StatusName.
-                x.Status = SubscriberStatus.Added;
+                subscriberToSave.Status = SubscriberStatus.Added;
                 isNew = true;
             }
             else
             {
-                x = _subscriberRepository.GetById(vm.Id);
+                subscriberToSave = _subscriberRepository.GetById(vm.Id);
             }
 
-            x.Email = vm.Email;
-            x.Name = vm.Name ?? "";
+            subscriberToSave.Email = vm.Email;
+            subscriberToSave.Name = vm.Name ?? "";
             // Status always comes from StatusName, on insert and on update alike; the numeric
             // Status sent by the client plays no part.
-            x.Status =  SubscriberStatus.FromString(vm.StatusName);
-            x.SubscriptionId = vm.MailingListId;
-            _subscriberRepository.Save(x);
+            subscriberToSave.Status =  SubscriberStatus.FromString(vm.StatusName);
+            subscriberToSave.SubscriptionId = vm.MailingListId;
+            _subscriberRepository.Save(subscriberToSave);
 
             var resp = new ApiActionResponse();
             // Read after Save so a new subscriber returns the id the repository assigned.
-            resp.Id = x.Id;
+            resp.Id = subscriberToSave.Id;
             resp.Message = isNew ? Localize.Get("ns_subscriberAdded") : Localize.Get("ns_subscriberChanged");
             resp.Success = true;
             return request.CreateResponse(HttpStatusCode.OK, resp);

@@ -8,6 +8,6 @@ namespace NewsletterStudio.Core.Interfaces.Data
         IEnumerable<string> GetUrlsByNewsletterId(int newsletterId);
 
         AnalyticsDetailsViewModel GetViewBy(int newsletterId, string paramName, string paramValue, IPager pager);
-        int CountUniqueBy(int id, int open, System.DateTime startCompare, System.DateTime endCompare);
+        int CountUniqueBy(int newsletterId, int trackingType, System.DateTime startCompare, System.DateTime endCompare);
     }
 }

@@ -12,11 +12,11 @@ namespace NewsletterStudio.Infrastucture.Data.Schema
     /// </summary>
     public class DatabaseDefaultSchema
     {
-        public ISqlSyntaxProvider P;
+        public ISqlSyntaxProvider SyntaxProvider;
         public DatabaseDefaultSchema()
         {
             var dbc = DatabaseFactory.GetConnectionType();
-            P = dbc.SyntaxProvider;
+            SyntaxProvider = dbc.SyntaxProvider;
         }
 
         public void CreateTables()
@@ -40,19 +40,19 @@ namespace NewsletterStudio.Infrastucture.Data.Schema
                 var table = tableDef.GetDefinition();
 
                 //create sql to create table
-                Execute(db, P.Format(table));
+                Execute(db, SyntaxProvider.Format(table));
 
                 //create sql for primary key
-                Execute(db, P.FormatPrimaryKey(table));
+                Execute(db, SyntaxProvider.FormatPrimaryKey(table));
 
                 //create foreign keys
-                foreach (var sql in P.Format(table.ForeignKeys))
+                foreach (var sql in SyntaxProvider.Format(table.ForeignKeys))
                 {
                     Execute(db, sql);
                 }
 
                 //create indexes
-                foreach (var sql in P.Format(table.Indexes))
+                foreach (var sql in SyntaxProvider.Format(table.Indexes))
                 {
                     Execute(db, sql);
                 }
