@@ -78,9 +78,7 @@ namespace NewsletterStudio.Usercontrols
         {
             var analyticsService = new AnalyticsService(Infrastucture.GlobalFactory.Current.AnalyticsRepository, Infrastucture.GlobalFactory.Current.AnalyticsDetailsRepository, Infrastucture.GlobalFactory.Current.NewsletterRepository);
 
-            var result = analyticsService.GetOpenPercent(newsletterId, 0);
-
-            return result;
+            return analyticsService.GetOpenPercent(newsletterId, 0);
         }
 
         /// <summary>

@@ -27,9 +27,7 @@ namespace NewsletterStudio.Infrastucture.Data
             }
             else
             {
-                var rows = _db.Update("ns_Subscribers", "Id", subscriber);
-
-                return rows;
+                return _db.Update("ns_Subscribers", "Id", subscriber);
             }
         }
 

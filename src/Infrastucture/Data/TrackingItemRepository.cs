@@ -24,9 +24,7 @@ namespace NewsletterStudio.Infrastucture.Data
             }
             else
             {
-                var rows = _db.Update("ns_TrackingItems", "Id", trackingItem);
-
-                return rows;
+                return _db.Update("ns_TrackingItems", "Id", trackingItem);
             }
         }
 

@@ -86,8 +86,7 @@ namespace NewsletterStudio.Umbraco.Properties
             }
 
             // Only the first prevalue is read and parsed as JSON.
-            var jsonData = JsonConvert.DeserializeObject(preValues.PreValuesAsDictionary.First().Value.Value);
-            return jsonData;
+            return JsonConvert.DeserializeObject(preValues.PreValuesAsDictionary.First().Value.Value);
         }
     }
 }

@@ -27,8 +27,7 @@ namespace NewsletterStudio.Umbraco.WebAPI
 
         public NewsletterViewModel GetById(int id)
         {
-            var newsletterViewModel = _newsletterRepository.GetById(id).ToViewModel(); 
-            return newsletterViewModel;
+            return _newsletterRepository.GetById(id).ToViewModel();
         }
 
         /// <summary>
