@@ -167,7 +167,7 @@ namespace NewsletterStudio.Infrastucture.Services
 
         /// <summary>
         /// One bucket per hour for the first 120 hours (five days) after sending, counting unique
-        /// visits to the website in each hour. An unsent newsletter gives an empty list.
+        /// opens in each hour. An unsent newsletter gives an empty list.
         /// </summary>
         public IList<AnalyticsOpenTimelineItem> GetTimelineItems(Newsletter newsletter)
         {
@@ -180,7 +180,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 {
                     var from = newsletter.SentDate.Value.AddHours(i);
                     var to = newsletter.SentDate.Value.AddHours(i + 1);
-                    var opens = _analyticsDetailsRepository.CountUniqueBy(newsletter.Id, (int)EmailTrackingItemTypes.WentToWebsite, from, to);
+                    var opens = _analyticsDetailsRepository.CountUniqueBy(newsletter.Id, (int)TrackingType.Open, from, to);
 
                     list.Add(new AnalyticsOpenTimelineItem()
                                  {
