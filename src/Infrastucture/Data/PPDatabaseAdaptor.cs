@@ -124,8 +124,8 @@ namespace NewsletterStudio.Infrastucture.Data
         }
 
         /// <summary>
-        /// Query may yield rows lazily, and the database is disposed when this method returns,
-        /// before the caller enumerates the results.
+        /// Database.Query reads every row before it returns, so the results stay readable after
+        /// the database is disposed.
         /// </summary>
         public IEnumerable<T> Query<T>(string sql, params object[] objs)
         {

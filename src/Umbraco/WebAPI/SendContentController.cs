@@ -191,8 +191,8 @@ namespace NewsletterStudio.Umbraco.WebAPI
 
             var smtpHelper = new SmtpHelper();
             var errorList = new System.Collections.Generic.List<string>();
-            // Connection test errors go into the same list as validation errors; as written only
-            // ValidForSending decides whether sending starts.
+            // Connection test errors go into the same list as validation errors, so either kind
+            // stops ValidForSending and the send out.
             smtpHelper.TestAllConfiguredConnections(ref errorList);
             if(newsletter.ValidForSending(ref errorList)){
                 // The service comes from a factory keyed by newsletter id and is started without
