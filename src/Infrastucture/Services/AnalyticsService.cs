@@ -128,7 +128,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 searchOnWhat = "click";
                 // req.Url holds the id of a distinct click, not the url itself. First throws when
                 // no click has that id.
-                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url.ToString()).Url;
+                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url).Url;
             }
             else if (!string.IsNullOrEmpty(req.SearchText))
             {
@@ -227,7 +227,7 @@ namespace NewsletterStudio.Infrastucture.Services
             {
                 var urls = _analyticsDetailsRepository.GetUrlsByNewsletterId(req.NewsletterId);
                 searchOnWhat = "click";
-                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url.ToString()).Url;
+                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url).Url;
             }
             else if (!string.IsNullOrEmpty(req.SearchText))
             {
