@@ -30,7 +30,7 @@ namespace NewsletterStudio.Core.ViewModels
             // were recorded.
             get
             {
-                if(Status == SubscriberStatus.Bounced)
+                if(Status == (int)EmailTrackingStatus.Error)
                     return "faild";
 
                 // A click counts as opened too, so any click wins over the TrackStatus check
@@ -38,12 +38,12 @@ namespace NewsletterStudio.Core.ViewModels
                 if(Clicks > 0)
                     return "openedAndClicked";
 
-                if(TrackStatus == 2)
+                if(TrackStatus == (int)TrackingType.Open)
                     return "opened";
 
-                // Every TrackStatus other than 2 lands here, so the final "unknown" is never
+                // Every TrackStatus other than Open lands here, so the final "unknown" is never
                 // reached.
-                if(TrackStatus != 2)
+                if(TrackStatus != (int)TrackingType.Open)
                     return "didNotOpen";
 
                 return "unknown";

@@ -128,7 +128,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 searchOnWhat = "click";
                 // req.Url holds the id of a distinct click, not the url itself. First throws when
                 // no click has that id.
-                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url.ToString()).Url;
+                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url).Url;
             }
             else if (!string.IsNullOrEmpty(req.SearchText))
             {
@@ -167,7 +167,7 @@ namespace NewsletterStudio.Infrastucture.Services
 
         /// <summary>
         /// One bucket per hour for the first 120 hours (five days) after sending, counting unique
-        /// visits to the website in each hour. An unsent newsletter gives an empty list.
+        /// opens in each hour. An unsent newsletter gives an empty list.
         /// </summary>
         public IList<AnalyticsOpenTimelineItem> GetTimelineItems(Newsletter newsletter)
         {
@@ -180,7 +180,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 {
                     var from = newsletter.SentDate.Value.AddHours(i);
                     var to = newsletter.SentDate.Value.AddHours(i + 1);
-                    var opens = _analyticsDetailsRepository.CountUniqueBy(newsletter.Id, (int)EmailTrackingItemTypes.WentToWebsite, from, to);
+                    var opens = _analyticsDetailsRepository.CountUniqueBy(newsletter.Id, (int)TrackingType.Open, from, to);
 
                     list.Add(new AnalyticsOpenTimelineItem()
                                  {
@@ -227,7 +227,7 @@ namespace NewsletterStudio.Infrastucture.Services
             {
                 var urls = _analyticsDetailsRepository.GetUrlsByNewsletterId(req.NewsletterId);
                 searchOnWhat = "click";
-                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url.ToString()).Url;
+                searchOnWhatExact = new UrlListParser(urls).DistinctClicks.First(x => x.Id.ToString() == req.Url).Url;
             }
             else if (!string.IsNullOrEmpty(req.SearchText))
             {

@@ -47,8 +47,8 @@ namespace NewsletterStudio.Infrastucture.Services
         /// </summary>
         public IList<Newsletter> GetDraft()
         {
-            return _newsletterRepository.GetByStatus((int)NewsletterStatus.WaitingToSend, (int)NewsletterStatus.SendingError,
-                                   (int)NewsletterStatus.InProgress, (int)NewsletterStatus.Initializing).OrderByDescending(x => x.CreatedDate).ToList();
+            return _newsletterRepository.GetByStatus(NewsletterStatus.WaitingToSend, NewsletterStatus.SendingError,
+                                   NewsletterStatus.InProgress, NewsletterStatus.Initializing).OrderByDescending(x => x.CreatedDate).ToList();
         }
         public IList<Newsletter> GetSent()
         {
@@ -62,13 +62,13 @@ namespace NewsletterStudio.Infrastucture.Services
 
         public IList<Newsletter> GetInProgress()
         {
-            return _newsletterRepository.GetByStatus((int)NewsletterStatus.InProgress);
+            return _newsletterRepository.GetByStatus(NewsletterStatus.InProgress);
         }
 
         public bool Save(NewsletterViewModel vm)
         {
             Newsletter nl = new Newsletter();
-            // A new newsletter starts empty with status 0, not initialised, and with the
+            // A new newsletter starts empty with Created status, not initialised, and with the
             // configured default sender. Existing ones are reloaded and updated from the view
             // model.
             if (vm.IsNew())
@@ -77,7 +77,7 @@ namespace NewsletterStudio.Infrastucture.Services
                 nl.CreatedDate = DateTime.Now;
                 nl.MessageBody = "";
                 nl.EmailSubject = "";
-                nl.Status = 0;
+                nl.Status = NewsletterStatus.Created;
                 nl.Initialized = false;
                 nl.SenderName =ConfigManager.NewsletterStudio.SenderDefaultName;
                 nl.EmailFrom = ConfigManager.NewsletterStudio.SenderDefaultEmail;
@@ -119,7 +119,7 @@ namespace NewsletterStudio.Infrastucture.Services
             newNl.EmailFrom = ConfigManager.NewsletterStudio.SenderDefaultsForced ? ConfigManager.NewsletterStudio.SenderDefaultEmail : oldNl.EmailFrom;
             newNl.SenderName = ConfigManager.NewsletterStudio.SenderDefaultsForced ? ConfigManager.NewsletterStudio.SenderDefaultName : oldNl.SenderName;
 
-            newNl.Status = 0;
+            newNl.Status = NewsletterStatus.Created;
             newNl.Initialized = false;
             if (newNl.CreatedByUserId == null)
                 newNl.CreatedByUserId = User.GetCurrent().Id;
