@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.Caching;
 using System.IO;
-using NewsletterStudio.Infrastucture;
 using NewsletterStudio.Infrastucture.Data;
 
 namespace NewsletterStudio.Bootstrapping
@@ -21,7 +20,7 @@ namespace NewsletterStudio.Bootstrapping
 			// Captured once at startup because the watcher's events fire on background threads
 			// where HttpContext.Current is null.
 			_cache = HttpContext.Current.Cache;
-			var path = global::NewsletterStudio.Infrastucture.Data.SkinFolderRepository.SkinsStoragePath;
+			var path = SkinFolderRepository.SkinsStoragePath;
             // Application.Add keeps the watcher referenced for the life of the application so it
             // is not collected and keeps raising events.
             HttpContext.Current.Application.Add("watcher", new FileSystemWatcher(path));
@@ -53,7 +52,6 @@ namespace NewsletterStudio.Bootstrapping
             // exception could end the process.
             try
             {
-                var test = GlobalFactory.Current.Cache;
                 _cache.Remove(CachedFolderSkinRepository.CachedWithCountentCacheKey);
                 _cache.Remove(CachedFolderSkinRepository.CachedWithoutCountentCacheKey);
             }

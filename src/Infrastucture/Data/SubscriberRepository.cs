@@ -230,7 +230,7 @@ namespace NewsletterStudio.Infrastucture.Data
         {
             // Matches the emails in every mailing list. A null ErrorCount stays null, because null
             // + 1 is null in SQL.
-            var result = _db.Execute("UPDATE ns_Subscribers " +
+            _db.Execute("UPDATE ns_Subscribers " +
                       "SET Status = @0, ErrorCount = ErrorCount + 1 WHERE email in (@1)",
                       SubscriberStatus.Bounced, listHardBounceEmails);
         }
@@ -239,7 +239,7 @@ namespace NewsletterStudio.Infrastucture.Data
         {
             // Applies across all lists and uses strict greater-than: with 3, only rows with
             // ErrorCount of 4 or more change.
-            var result = _db.Execute("UPDATE ns_Subscribers " +
+            _db.Execute("UPDATE ns_Subscribers " +
                                      "SET Status = @0 WHERE ErrorCount > @1",
                                      SubscriberStatus.Unsubscribed, sendFailuresBeforeUnsubscribingSubscriber);
         }
