@@ -70,7 +70,7 @@ namespace NewsletterStudio.Tests
             var original = (JObject)site.Api("Settings/GetGeneralSettings");
             var changed = (JObject)original.DeepClone();
             changed["bouncePassword"] = "wrong";
-            site.Api("Settings/SaveGeneralSettings", changed);
+            site.SaveGeneralSettings(changed);
             try
             {
                 var page = site.Http.GetAsync("App_Plugins/NewsletterStudio/Pages/HandleBounces.aspx");
@@ -79,7 +79,7 @@ namespace NewsletterStudio.Tests
             }
             finally
             {
-                site.Api("Settings/SaveGeneralSettings", original);
+                site.SaveGeneralSettings(original);
             }
         }
     }

@@ -28,7 +28,7 @@ namespace NewsletterStudio.Tests
             changed["smtps"] = JArray.FromObject(new[] { new { host = "127.0.0.1", port = 25 }, new { host = "localhost", port = 25 } });
             try
             {
-                Assert.Equal(true, (bool)_site.Api("Settings/SaveGeneralSettings", changed)["success"]);
+                Assert.Equal(true, (bool)_site.SaveGeneralSettings(changed)["success"]);
                 var read = _site.Api("Settings/GetGeneralSettings");
                 Assert.Equal(changed["gaContent"], read["gaContent"]);
                 Assert.Equal(new[] { "127.0.0.1", "localhost" }, read["smtps"].Select(x => (string)x["host"]));
@@ -38,7 +38,7 @@ namespace NewsletterStudio.Tests
             }
             finally
             {
-                _site.Api("Settings/SaveGeneralSettings", original);
+                _site.SaveGeneralSettings(original);
             }
             var restored = _site.Api("Settings/GetGeneralSettings");
             Assert.Equal(original["smtps"].Count(), restored["smtps"].Count());

@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -37,6 +38,29 @@ namespace NewsletterStudio.Tests
             var text = response.Content.ReadAsStringAsync().Result;
             if (!response.IsSuccessStatusCode) throw new HttpRequestException((int)response.StatusCode + " " + text);
             return text.Length == 0 ? null : JToken.Parse(text);
+        }
+
+        /// <summary>
+        /// Saves the general settings. The save rewrites web.config, which may make Mono restart the site; a request
+        /// that reaches the site while the old application unloads goes unanswered. So this waits a moment for the
+        /// change to be seen, then until the site answers again, sending each try anew after a short timeout.
+        /// </summary>
+        public JToken SaveGeneralSettings(JToken settings)
+        {
+            var answer = Api("Settings/SaveGeneralSettings", settings);
+            for (var start = DateTime.Now; DateTime.Now - start < Http.Timeout; )
+            {
+                Thread.Sleep(2000);
+                using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10)))
+                {
+                    try
+                    {
+                        if (Http.GetAsync("umbraco/backoffice/NewsletterStudio/Settings/GetGeneralSettings", timeout.Token).Result.IsSuccessStatusCode) return answer;
+                    }
+                    catch (AggregateException) { }
+                }
+            }
+            throw new TimeoutException("The site did not answer again after the settings save");
         }
 
         public HttpResponseMessage Send(string path, object body = null)
